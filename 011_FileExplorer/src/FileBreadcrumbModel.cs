@@ -1,0 +1,114 @@
+using System.Collections.ObjectModel;
+using File.Model;
+using ReactiveUI;
+using System.Text.Json.Serialization;
+
+namespace File.Explorer
+{
+    public class BreadcrumbItem : ReactiveObject
+    {
+        private string _name = string.Empty;
+        private string _fullPath = "";
+        private bool _isSelected;
+        private bool _subButtonSelected;
+        public string Name
+        {
+            get => _name;
+            set => this.RaiseAndSetIfChanged(ref _name, value);
+        }
+        public string FullPath
+        {
+            get => _fullPath;
+            set => this.RaiseAndSetIfChanged(ref _fullPath, value);
+        }
+
+        public bool IsSelected
+        {
+            get => _isSelected;
+            set => this.RaiseAndSetIfChanged(ref _isSelected, value);
+        }
+
+        public bool SubButtonSelected
+        {
+            get => _subButtonSelected;
+            set => this.RaiseAndSetIfChanged(ref _subButtonSelected, value);
+        }
+    }
+    public class FileBreadcrumbModel : ReactiveObject
+    {
+        /// <summary>
+        /// Kept out of JSON.
+        /// </summary>
+        [JsonIgnore]
+        public FileExplorerSetting FileExplorerSetting { get; }
+        public ObservableCollection<BreadcrumbItem> Breadcrumbs
+        { 
+            get => _breadcrumbs; 
+            set => this.RaiseAndSetIfChanged(ref _breadcrumbs, value);
+        }
+        public string FullPath 
+        { 
+            get => _fullPath; 
+            set
+            {
+                // Returning here keeps a repeated value from leaving edit mode and rebuilding the
+                // trail.
+                if (value == _fullPath) return ;
+                this.RaiseAndSetIfChanged(ref _fullPath, value);
+                IsEditorModel = false;
+                // Runs after the field is set because SplitPath reads _fullPath.
+                SplitPath();
+            }
+        }
+
+        void SplitPath()
+        {
+            // Cleared in place so bound views keep the same collection; a blank path leaves the
+            // trail empty.
+            Breadcrumbs.Clear();
+
+            if (string.IsNullOrWhiteSpace(_fullPath))
+                return;
+
+            // The virtual "this computer" path, matched in any case, is a single item and is never
+            // split.
+            if (_fullPath.Equals(SettingDefine.VirtualPathMyComputer, StringComparison.OrdinalIgnoreCase))
+            {
+                Breadcrumbs.Add(new BreadcrumbItem { Name = GetRealName(_fullPath), FullPath = _fullPath });
+                return;
+            }
+
+            string[] pathParts = _fullPath.Split(Path.DirectorySeparatorChar, StringSplitOptions.RemoveEmptyEntries);
+
+            for (int i = 0; i < pathParts.Length; i++)
+            {
+                // Each item's FullPath joins the segments up to and including it, so "a\b\c" gives
+                // a, a\b and a\b\c, and a click opens that ancestor.
+                Breadcrumbs.Add(new BreadcrumbItem { Name = GetRealName(pathParts[i]), FullPath = FolderShell.CleanPath(Path.Combine(pathParts.Take(i + 1).ToArray())) });
+            }
+        }
+
+        public bool IsEditorModel
+        {
+            get => _isEditorModel;
+            set => this.RaiseAndSetIfChanged(ref _isEditorModel, value);
+        }
+
+        private string GetRealName(string folderName)
+        {
+            if (folderName.Equals(SettingDefine.VirtualPathMyComputer, StringComparison.OrdinalIgnoreCase))
+                return Properties.Resource.MyComputer;
+
+            return folderName;
+        }
+
+        private string _fullPath = "";
+        private ObservableCollection<BreadcrumbItem> _breadcrumbs = [];
+        private bool _isEditorModel;
+
+        public FileBreadcrumbModel(FileExplorerSetting fileExplorerSetting)
+        {
+            FileExplorerSetting = fileExplorerSetting;
+        }
+    }
+}

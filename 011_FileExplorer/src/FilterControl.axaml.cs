@@ -1,0 +1,35 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Data;
+using File.Model;
+#pragma warning disable CS0618 // Type or member is obsolete
+
+namespace File.Explorer;
+
+public partial class FilterControl : UserControl
+{
+    public static readonly StyledProperty<FileFolderFilter> FileFolderFilterProperty =
+        AvaloniaProperty.Register<FilterControl, FileFolderFilter>(
+            nameof(FileFolderFilter), new FileFolderFilter(), defaultBindingMode: BindingMode.TwoWay);
+
+    public FileFolderFilter FileFolderFilter
+    {
+        get => GetValue(FileFolderFilterProperty);
+        set => SetValue(FileFolderFilterProperty, value);
+    }
+
+    public FilterControl()
+    {
+        InitializeComponent();
+    }
+
+    [System.CodeDom.Compiler.GeneratedCode("Avalonia.Generators.NameGenerator.InitializeComponentCodeGenerator", "11.3.7.0")]
+    [System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    public void InitializeComponent(bool loadXaml = true)
+    {
+        if (loadXaml)
+        {
+            Avalonia.Markup.Xaml.AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,22 @@
+namespace File.Copy;
+
+public enum ConflictOperationType
+{
+    /// <summary>
+    /// Declared first, so a default-initialized conflict choice is OverwriteTarget.
+    /// </summary>
+    OverwriteTarget,
+    OverwriteOlderTarget,
+    OverwriteSmallerTarget,
+
+    RenameSource,
+    RenameTarget,
+    RenameSmaller,
+    RenameBigger,
+    RenameOlder,
+    RenameNewer,
+
+    SkipAll,
+
+    Customize,
+}

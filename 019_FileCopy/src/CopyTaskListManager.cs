@@ -1,0 +1,46 @@
+using System.Collections.ObjectModel;
+using ReactiveUI;
+
+namespace File.Copy
+{
+    /// <summary>
+    /// Single shared list of tasks: CopyTaskModels keeps every task, CopyingTaskModels only those
+    /// not yet finished.
+    /// </summary>
+    public class CopyTaskListManager : ReactiveObject
+    {
+        public ObservableCollection<CopyTaskModel> CopyTaskModels { get; set; } =
+            new();
+
+        public ObservableCollection<CopyTaskModel> CopyingTaskModels { get; set; } =
+            new();
+
+        public static CopyTaskListManager Instance { get; } = new();
+
+        private CopyTaskListManager() { }
+
+        public CopyTaskModel AddNewCopyTask(FileCopyOption fileCopyOption)
+        {
+            var copyTask = new CopyTaskModel();
+            // A task leaves CopyingTaskModels once IsEverythingDone is true, but it stays in
+            // CopyTaskModels.
+            copyTask.CopyTask.CopyTaskStatusChanged += (s, e) =>
+            {
+                if (copyTask.CopyTask.IsEverythingDone)
+                {
+                    CopyingTaskModels.Remove(copyTask);
+                }
+            };
+            CopyTaskModels.Add(copyTask);
+            CopyingTaskModels.Add(copyTask);
+            // Copying starts on a pool thread about one second later, so AddNewCopyTask returns at
+            // once with the task already listed.
+            Task.Run(() =>
+            {
+                Thread.Sleep(1000);
+                copyTask.BeginCopy(fileCopyOption);
+            });
+            return copyTask;
+        }
+    }
+}
