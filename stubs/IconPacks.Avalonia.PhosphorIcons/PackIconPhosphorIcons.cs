@@ -1,0 +1,27 @@
+// Stand-in for the Phosphor icon pack, which is not served here: an icon control with a Kind and a
+// blank picture (an empty geometry), sized by its Width and Height.
+using Avalonia;
+using Avalonia.Controls.Primitives;
+using Avalonia.Media;
+using Avalonia.Metadata;
+
+[assembly: XmlnsDefinition("https://github.com/MahApps/IconPacks.Avalonia", "IconPacks.Avalonia.PhosphorIcons")]
+
+namespace IconPacks.Avalonia.PhosphorIcons;
+
+public class PackIconPhosphorIcons : TemplatedControl
+{
+    public static readonly StyledProperty<PackIconPhosphorIconsKind> KindProperty =
+        AvaloniaProperty.Register<PackIconPhosphorIcons, PackIconPhosphorIconsKind>(nameof(Kind));
+
+    public PackIconPhosphorIconsKind Kind
+    {
+        get => GetValue(KindProperty);
+        set => SetValue(KindProperty, value);
+    }
+
+    /// <summary>
+    /// The icon's outline: blank in this stand-in.
+    /// </summary>
+    public Geometry Data => new StreamGeometry();
+}
