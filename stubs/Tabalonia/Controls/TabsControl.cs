@@ -32,6 +32,12 @@ public class TabsControl : TabControl
     public static readonly StyledProperty<Func<object>> NewItemFactoryProperty =
         AvaloniaProperty.Register<TabsControl, Func<object>>(nameof(NewItemFactory));
 
+    static TabsControl()
+    {
+        // Two strips can share one selection (RemoveAllSelection), so a strip may have no tab selected.
+        SelectionModeProperty.OverrideDefaultValue<TabsControl>(SelectionMode.Single);
+    }
+
     public bool ShowDefaultAddButton
     {
         get => GetValue(ShowDefaultAddButtonProperty);
