@@ -7,8 +7,6 @@ using File.Base;
 using File.Copy;
 using File.Model;
 using IconPacks.Avalonia.PhosphorIcons;
-using Libs.UI.Tools;
-using Fendania.WPF.Libs;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -10,7 +10,6 @@ using File.Explorer.Properties;
 using Avalonia.VisualTree;
 using System.ComponentModel;
 using Avalonia.Controls.Shapes;
-using File.Model.Properties;
 
 namespace File.Explorer;
 

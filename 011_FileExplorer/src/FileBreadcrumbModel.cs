@@ -79,6 +79,8 @@ namespace File.Explorer
             }
 
             string[] pathParts = _fullPath.Split(Path.DirectorySeparatorChar, StringSplitOptions.RemoveEmptyEntries);
+            // A rooted Unix path starts with the root "/" as its own segment.
+            if (_fullPath.StartsWith('/')) pathParts = ["/", .. pathParts];
 
             for (int i = 0; i < pathParts.Length; i++)
             {

@@ -12,7 +12,6 @@ using System.Collections.Concurrent;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using File.Utils.FileDrop;
 using File.Explorer.Properties;
 
 namespace File.Explorer;

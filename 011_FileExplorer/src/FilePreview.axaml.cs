@@ -4,9 +4,6 @@ using System.IO;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
-using File.Explorer.Controls.View;
-using File.Explorer.Controls.ViewModels;
-using global::File.Explorer.ViewModels;
 using ImageViewer;
 using VideoLib;
 

@@ -5,7 +5,6 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Data;
 using Avalonia.Input;
 using Avalonia.Interactivity;
-using Eltavia.Net.Utils.Api;
 using DynamicData;
 using File.Model;
 using System.Collections.Generic;

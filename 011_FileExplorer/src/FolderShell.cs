@@ -21,7 +21,7 @@ internal static class FolderShell
     {
         if (path == null) return null;
 
-        if (path.EndsWith(Path.DirectorySeparatorChar))
+        if (path.Length > 1 && path.EndsWith(Path.DirectorySeparatorChar))
         {
             // 删除末尾的\
             path = path[..^1];

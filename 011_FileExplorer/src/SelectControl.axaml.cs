@@ -12,7 +12,7 @@ namespace File.Explorer;
 public partial class SelectControl : UserControl
 {
     public static readonly StyledProperty<SelectFilter> SelectFilterProperty =
-        AvaloniaProperty.Register<FilterControl, SelectFilter>(nameof(SelectFilter), new SelectFilter());
+        AvaloniaProperty.Register<SelectControl, SelectFilter>(nameof(SelectFilter), new SelectFilter());
 
     public SelectFilter SelectFilter
     {

@@ -14,7 +14,6 @@ using File.Explorer.Properties;
 using File.Model;
 using ReactiveUI;
 using Utils;
-using Views;
 
 namespace File.Explorer;
 

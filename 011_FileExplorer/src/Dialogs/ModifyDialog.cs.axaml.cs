@@ -2,10 +2,7 @@ using System;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Markup.Xaml;
-using File.Library.Extensions;
 using File.Explorer.Properties;
-using File.Library.Extensions.Method;
-using File.Library.Extensions.Clone;
 using File.Model;
 using System.Threading.Tasks;
 
