@@ -34,7 +34,7 @@ namespace File.Base
         /// </summary>
         /// <param name="filePath"></param>
         /// <returns></returns>
-        public static bool IsFolder(string filePath)
+        public static bool IsFolder(this string filePath)
         {
             try
             {
@@ -141,7 +141,7 @@ namespace File.Base
             }
         }
 
-        public static bool IsLink(string filePath)
+        public static bool IsLink(this string filePath)
         {
             var extension = Path.GetExtension(filePath).ToLower();
             return extension == ".lnk" || extension == ".url";
@@ -209,7 +209,7 @@ namespace File.Base
         /// </summary>
         /// <param name="fileName"></param>
         /// <returns></returns>
-        public static string GetGoodFileName(string fileName)
+        public static string GetGoodFileName(this string fileName)
         {
             // Backslash and colon are removed outright, and the other forbidden characters become
             // underscores. For example, "C:\" becomes "C".

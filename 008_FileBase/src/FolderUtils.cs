@@ -100,7 +100,7 @@ namespace File.Base
             }
         }
 
-        public static bool IsVirtualPath(string path)
+        public static bool IsVirtualPath(this string path)
         {
             if (string.IsNullOrWhiteSpace(path))
             {
