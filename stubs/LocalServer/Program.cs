@@ -1,0 +1,1 @@
+LocalServer.LocalServer.Build(args).Run();
