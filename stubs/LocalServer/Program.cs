@@ -1,1 +1,2 @@
+// Stand-in server's start (see LocalServer.cs): "dotnet run --project stubs/LocalServer".
 LocalServer.LocalServer.Build(args).Run();

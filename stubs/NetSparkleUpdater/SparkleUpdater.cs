@@ -22,11 +22,9 @@ public class SparkleUpdater
     public SparkleUpdater(string appcastUrl, Ed25519Checker signatureVerifier, string referenceAssembly)
     {
         _appcastUrl = appcastUrl;
-        SignatureVerifier = signatureVerifier;
         Configuration = new Configuration(referenceAssembly);
     }
 
-    public Ed25519Checker SignatureVerifier { get; }
     public Configuration Configuration { get; }
     public UIFactory UIFactory { get; set; }
     public bool ShowsUIOnMainThread { get; set; }

@@ -12,7 +12,11 @@ public class UIFactory
 {
     private readonly WindowIcon _applicationIcon;
 
-    public UIFactory(WindowIcon applicationIcon, string additionalReleaseNotesHeaderHTML = "", string releaseNotesHTMLTemplate = "")
+    /// <summary>
+    /// The two texts shape release notes shown as HTML; this plain window shows the notes as text,
+    /// so they are left aside.
+    /// </summary>
+    public UIFactory(WindowIcon applicationIcon, string releaseNotesHeader = "", string releaseNotesTemplate = "")
     {
         _applicationIcon = applicationIcon;
     }
