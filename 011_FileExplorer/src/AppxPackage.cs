@@ -43,7 +43,7 @@ namespace File.Explorer
             {
                 bufferLength = 0;
                 // The first call has no buffer and only reports the size needed in bufferLength.
-                GetPackageInfo(packageInfoReference, 0, ref bufferLength, (ManagedArrayPointer<PACKAGE_INFO>)IntPtr.Zero, ref count);
+                GetPackageInfo(packageInfoReference, 0, ref bufferLength, (ManagedArrayPointer<PACKAGE_INFO>)IntPtr.Zero, out count);
                 if (bufferLength <= 0)
                     return null;
                 if (bufferLength > 0)
@@ -51,11 +51,11 @@ namespace File.Explorer
                     buffer = Marshal.AllocHGlobal((int)bufferLength);
                     // The second call fills the buffer. Only the first PACKAGE_INFO entry is read,
                     // and only for its install path.
-                    hr = GetPackageInfo(packageInfoReference, 0, ref bufferLength, (ManagedArrayPointer<PACKAGE_INFO>)buffer, ref count);
+                    hr = GetPackageInfo(packageInfoReference, 0, ref bufferLength, (ManagedArrayPointer<PACKAGE_INFO>)buffer, out count);
                     if (hr != 0)
                         return null;
-                    var pkgInfo = Marshal.PtrToStructure<PackageInfo>(buffer);
-                    return Marshal.PtrToStringUni(pkgInfo.path);
+                    var pkgInfo = Marshal.PtrToStructure<PACKAGE_INFO>(buffer);
+                    return pkgInfo.path;
                 }
             }
             finally

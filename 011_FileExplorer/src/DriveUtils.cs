@@ -32,7 +32,7 @@ public static class DriveUtils
         return desp;
     }
 
-    public static string GetFriendlyName(DriveInfo driveInfo)
+    public static string GetFriendlyName(this DriveInfo driveInfo)
     {
         // The volume label is read only on ready drives. Otherwise just the type description is
         // used.

@@ -176,7 +176,7 @@ public class FavoriteViewModel : ReactiveObject
 
         // Only Name and FullPath are written back. A null result leaves the item and settings
         // unchanged.
-        var copy = await ModifyDialog.ShowDialog(_ownerWindow, favoriteItem);
+        var copy = await ModifyDialog.ShowDialog(_ownerWindow, favoriteItem, string.IsNullOrEmpty(favoriteItem.FullPath), false);
         if (copy is not null)
         {
             favoriteItem.Name = copy.Name;

@@ -105,7 +105,7 @@ namespace File.Explorer
                     // ReSort returns early while this flag is set, so changing IsAscending here
                     // does not start a second sort while the grid is sorting.
                     this._disableReSort = true;
-                    Model.FileExplorerSetting.IsAscending = sortDescription.Direction != Avalonia.Collections.DataGridSortDirection.Ascending;
+                    Model.FileExplorerSetting.IsAscending = sortDescription.Direction != ListSortDirection.Ascending;
                     this._disableReSort = false;
                 }
                 else

@@ -42,7 +42,7 @@ public partial class FileListView : UserControl
     {
         // nameof yields only the member name, so "FileViewType" or "FullPath" raised by either the
         // model or its setting triggers a rebuild.
-        if (e.PropertyName == nameof(Model.FileExplorerSetting.FileViewType) || e.PropertyName == nameof(Model.FullPath))
+        if (e.PropertyName == nameof(Model.FileExplorerSetting.FileViewType) || e.PropertyName == nameof(Model.FolderRootItem.FullPath))
         {
             CreateView();
         }

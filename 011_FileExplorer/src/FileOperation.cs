@@ -86,7 +86,7 @@ public class FileOperation
     /// The dialog's own DeletePermanently choice decides the path, and that choice can differ from
     /// the initial value.
     /// </summary>
-    public static async Task DeleteWithDialog(List<string> fullPaths, bool deletePermanently)
+    public static async Task DeleteWithDialog(List<string> fullPaths, bool deletePermanently = false)
     {
         string message = string.Format(Properties.Resource.DeleteConfirmationMsg, fullPaths.Count);
         var result = await Dialogs.DeleteConfirmationDialog.ShowDialog(

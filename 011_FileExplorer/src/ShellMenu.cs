@@ -4,6 +4,7 @@ using Avalonia.Controls.Primitives;
 using Avalonia.Input;
 using Avalonia.LogicalTree;
 using Avalonia.Media;
+using Avalonia.Styling;
 using File.Base;
 using File.Explorer.Shell;
 using File.Model;
@@ -635,7 +636,7 @@ namespace File.Explorer
             var btn = CreateButton(tooltip, kind, stackPanel, classes, isEnabled);
             btn.Click += (sender, args) => {
                 CloseContextMenu(sender);
-                Clipboard.FilesToClipboard(ToList(fileFolderItems));
+                Clipboard.FilesToClipboard(ToList(fileFolderItems), true);
             };
 
             var btnMore = CreateButton(null, PackIconPhosphorIconsKind.CaretDown, stackPanel, classes, isEnabled);

@@ -77,7 +77,7 @@ public class TreeFolderItem : FolderItem
                 {
                     LoadChildren();
                     InitFileWatcher();
-                    if (_fileWatcher != null) _fileWatcher.Enabled = true;
+                    if (_fileWatcher != null) _fileWatcher.EnableRaisingEvents = true;
                 }
                 else
                 {
@@ -124,7 +124,7 @@ public class TreeFolderItem : FolderItem
             {
                 InitFileWatcher();
                 if (_fileWatcher != null)
-                    _fileWatcher.Enabled = true;
+                    _fileWatcher.EnableRaisingEvents = true;
             }
         }
     }
@@ -207,7 +207,7 @@ public class TreeFolderItem : FolderItem
             // 初始化过了不重复初始化
             return;
         _fileWatcher = new FileSystemWatcher();
-        _fileWatcher.Changed += arg =>
+        FileSystemEventHandler onChanged = (_, arg) =>
         {
             if (arg.ChangeType == WatcherChangeTypes.Changed)
                 // 修改了文件或目录属性，改名，不处理
@@ -215,8 +215,12 @@ public class TreeFolderItem : FolderItem
             // Only entries directly inside this folder trigger a reload; the path compare ignores
             // case.
             if (System.IO.Path.GetDirectoryName(arg.FullPath)?.Equals(FullPath,StringComparison.OrdinalIgnoreCase)??false)
-                ReLoadChildren();
+                Dispatcher.UIThread.Post(ReLoadChildren);
         };
+        _fileWatcher.Changed += onChanged;
+        _fileWatcher.Created += onChanged;
+        _fileWatcher.Deleted += onChanged;
+        _fileWatcher.Renamed += (s, arg) => onChanged(s, arg);
         _fileWatcher.Path = FullPath;
         _fileWatcher.Filter = "*.*";
     }
@@ -302,7 +306,7 @@ public class TreeFolderItem : FolderItem
                     }
                 }
                 if (_fileWatcher != null)
-                    _fileWatcher.Enabled = IsExpanded;
+                    _fileWatcher.EnableRaisingEvents = IsExpanded;
             }
             catch (Exception e)
             {

@@ -42,7 +42,7 @@ public partial class DeleteConfirmationDialog : Window
         Close(true);
     }
 
-    public static async Task<(bool dialogResult, bool deletePermanently)> ShowDialog(Window owner, string message, string title, bool deletePermanentlyByDefault = false)
+    public static async Task<(bool OK, bool DeletePermanently)> ShowDialog(Window owner, string message, string title, bool deletePermanentlyByDefault = false)
     {
         var dialog = new DeleteConfirmationDialog(message, title, deletePermanentlyByDefault);
         // Closing the window without a result also yields false.
