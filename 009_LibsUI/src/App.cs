@@ -23,6 +23,12 @@ public class App
     public static string ArgNewWindow { get; } = "NewWindow";
 
     /// <summary>
+    /// Any argument that contains this text, in any letter case, makes the Writer load the files'
+    /// content only instead of opening them.
+    /// </summary>
+    public static string ArgLoadContentOnly { get; } = "LoadContentOnly";
+
+    /// <summary>
     /// Never replaced in this class, so after StopPipeServer a later StartPipeServer loop exits at
     /// once.
     /// </summary>

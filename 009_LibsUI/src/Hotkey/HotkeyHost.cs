@@ -1,9 +1,5 @@
 using Avalonia.Controls;
 
-using Vanara.PInvoke;
-
-using static Vanara.PInvoke.User32;
-
 namespace Libs.UI.Hotkey
 {
     internal class HotkeyHost

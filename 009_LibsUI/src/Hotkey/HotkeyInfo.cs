@@ -8,7 +8,6 @@ using Avalonia.Input;
 using DynamicData;
 using DynamicData.Kernel;
 using Avalonia.Controls.Converters;
-using Vanara.PInvoke;
 using Utils;
 using System.Text.Json.Serialization;
 
