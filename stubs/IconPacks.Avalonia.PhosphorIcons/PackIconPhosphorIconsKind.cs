@@ -107,5 +107,6 @@ public enum PackIconPhosphorIconsKind
     TestTube,
     Textbox,
     Trash,
+    WifiHighLight,
     X,
 }
