@@ -200,7 +200,7 @@ public class HotkeySettingsViewModel : ReactiveObject
             result = HotkeyManager.Instance.UpdateHotkey(EditingHotkey);
             if (result)
             {
-                StatusMessage = string.Format(Resource.HotkeyUpdated, EditingHotkey.Name);
+                StatusMessage = string.Format(Resource.HotkeyUpdated, EditingHotkey.Name, EditingHotkey.KeyGestureDisplayText);
             }
             else
             {
