@@ -41,11 +41,12 @@ public static class DriveUtils
             var lable = string.IsNullOrWhiteSpace(driveInfo.VolumeLabel)
                 ? GetTypeDescription(driveInfo)
                 : driveInfo.VolumeLabel;
-            // Only the drive letter is kept, so "C:\" with label "Data" gives "Data (C)".
-            var friendlyName = $"{lable} ({driveInfo.Name.Substring(0, 1)})";
+            // The root less its separator is kept: "C:\" with label "Data" gives "Data (C)", a
+            // mount "/home" gives "Data (/home)".
+            var friendlyName = $"{lable} ({driveInfo.Name.TrimEnd('\\', ':')})";
             return friendlyName;
         }
 
-        return $"{GetTypeDescription(driveInfo)} ({driveInfo.Name.Substring(0, 1)})";
+        return $"{GetTypeDescription(driveInfo)} ({driveInfo.Name.TrimEnd('\\', ':')})";
     }
 }

@@ -52,6 +52,12 @@ namespace File.Explorer
                RoutingStrategies.Direct | RoutingStrategies.Bubble, true);
         }
 
+        public FileListGridView()
+        {
+            InitializeComponent();
+            Init();
+        }
+
         protected override bool CanDoubleTapped(Control source)
         {
             return CanDragSelect(source);

@@ -63,6 +63,16 @@ namespace File.Explorer
             };
             dragSelectionCanvas.Children.Add(dragSelectionBorder);
             this.Children.Add(dragSelectionCanvas);
+
+            PointerPressed += FileListView_PointerPressed;
+            PointerMoved += FileListView_PointerMoved;
+            PointerReleased += FileListView_PointerReleased;
+            _fileWatcherChildren.Created += (s, e) => OnFileChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
+            _fileWatcherChildren.Deleted += (s, e) => OnFileChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
+            _fileWatcherChildren.Renamed += (s, e) => OnFileChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
+            _fileWatcherChildren.Changed += (s, e) => OnFileChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
+            _fileWatcherSelf.Deleted += (s, e) => OnDirectoryChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
+            _fileWatcherSelf.Renamed += (s, e) => OnDirectoryChanged(new FileSystemChangeEvent(e.ChangeType, e.FullPath));
         }
         private void FileListViewBase_Unloaded(object? sender, RoutedEventArgs e)
         {
@@ -183,7 +193,6 @@ namespace File.Explorer
         void FileListViewBase_Loaded(object? sender, RoutedEventArgs e)
         {
             FileHotkey.Instance.RegisterFileListViewHotkeys(this);
-            InitializeDragSelection();
         }
         public void DoAction(FileFolderItem? selectedItem)
         {
@@ -1029,7 +1038,7 @@ namespace File.Explorer
             return false;
         }
 
-        void Item_grid_DoubleTapped(object? sender, TappedEventArgs e)
+        protected void Item_grid_DoubleTapped(object? sender, TappedEventArgs e)
         {
             this.Item_DoubleTapped(e, null, false);
         }

@@ -131,10 +131,6 @@ public class FolderRootItem : ReactiveObject
         FileExplorerSetting = new Model.FileExplorerSetting();
        
         FileFolderFilter = FileExplorerSetting.FileFolderFilter;
-        FileFolderFilter.PropertyChanged += (s, e) =>
-        {
-            Refresh(false);
-        };
     }
 
     public FolderRootItem(FileExplorerSetting fileListViewSetting)
@@ -142,10 +138,6 @@ public class FolderRootItem : ReactiveObject
         FileExplorerSetting = fileListViewSetting;
         FileFolderFilter = fileListViewSetting.FileFolderFilter;
         FullPath = fileListViewSetting.FullPath;
-        FileFolderFilter.PropertyChanged += (s, e) =>
-        {
-            Refresh(false);
-        };
     }
     
     /// <summary>
@@ -272,7 +264,7 @@ public class FolderRootItem : ReactiveObject
                     if (currentFullPath.Equals(SettingDefine.VirtualPathMyComputer, StringComparison.OrdinalIgnoreCase))
                     {
                         // Drives
-                        var myDrives = DriveInfo.GetDrives();
+                        var myDrives = DriveInfo.GetDrives().Where(d => OperatingSystem.IsWindows() || d.DriveType != DriveType.Ram);
                         foreach (var systemDrive in myDrives)
                         {
                             var fileFolderItem = FileFolderItem.CreateFromDriveInfo(systemDrive);

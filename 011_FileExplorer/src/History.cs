@@ -116,7 +116,7 @@ public class History:ReactiveObject
             // Paths compare case-sensitively; an unknown path leaves the index unchanged.
             if (text.FullPath == fullPath)
             {
-                _currentIndex = i;
+                CurrentIndex = i;
                 return;
             }
         }

@@ -46,7 +46,7 @@ public class MyComputerTreeFolderItem : TreeFolderItem
             else
                 _actualChildren.Clear();
 
-            var drives = DriveInfo.GetDrives();
+            var drives = DriveInfo.GetDrives().Where(d => OperatingSystem.IsWindows() || d.DriveType != DriveType.Ram);
             foreach (var d in drives) _actualChildren.Add(new TreeFolderItem(d));
 
             Children.Clear();

@@ -38,7 +38,7 @@ public class MyComputerViewModel : ReactiveObject
     {
         await Task.Run(() =>
         {
-            var drives = DriveInfo.GetDrives().Select(d => new DiskDriveItem(d)).ToList();
+            var drives = DriveInfo.GetDrives().Where(d => OperatingSystem.IsWindows() || d.DriveType != DriveType.Ram).Select(d => new DiskDriveItem(d)).ToList();
             // GetDrives runs on a worker thread, but the source list feeds the bound Drives
             // collection, so it is only changed on the UI thread.
             Dispatcher.UIThread.Post(() =>
