@@ -1,13 +1,14 @@
 namespace File.Model
 {
     /// <summary>
-    /// How a folder's items are shown. Details is the default view.
+    /// How a folder's items are shown. Details is the default view; the file list calls it
+    /// DataGridView (its grid), so the two are one value.
     /// </summary>
     public enum FileViewType
     {
         Details,
         Icons,
-        DataGridView,
+        DataGridView = Details,
     }
 
     /// <summary>
