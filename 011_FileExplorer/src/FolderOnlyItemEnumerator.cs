@@ -8,6 +8,8 @@ namespace File.Explorer;
 /// <summary>
 /// The tree's twin of FileFolderItemEnumerator: streams only the folders directly under a
 /// directory, as tree nodes under the given parent. Hidden and system folders follow the filter.
+/// Linked folders are left out: each new node looks one level down for subfolders, and a link
+/// back up (such as /proc/self/root) would make that walk endless.
 /// </summary>
 internal class FolderOnlyItemEnumerator :
     FileSystemEnumerator<TreeFolderItem>,
@@ -24,6 +26,7 @@ internal class FolderOnlyItemEnumerator :
     private static EnumerationOptions GetEnumerationOptions(FileFolderFilter? fileFolderFilter)
     {
         var enumerationOptions = new EnumerationOptions();
+        enumerationOptions.AttributesToSkip |= FileAttributes.ReparsePoint;
         if (fileFolderFilter?.ShowHiddenFiles == true) enumerationOptions.AttributesToSkip &= ~FileAttributes.Hidden;
         if (fileFolderFilter?.ShowSystemFiles == true) enumerationOptions.AttributesToSkip &= ~FileAttributes.System;
         return enumerationOptions;

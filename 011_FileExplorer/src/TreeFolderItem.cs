@@ -223,6 +223,8 @@ public class TreeFolderItem : FolderItem
         _fileWatcher.Renamed += (s, arg) => onChanged(s, arg);
         _fileWatcher.Path = FullPath;
         _fileWatcher.Filter = "*.*";
+        // The tree lists folders only, so only changes of folder names are watched.
+        _fileWatcher.NotifyFilter = NotifyFilters.DirectoryName;
     }
 
     private ObservableCollection<TreeFolderItem> _children = new();
