@@ -6,12 +6,12 @@ using System.Text.Json;
 
 namespace File.Base;
 
-public class CopyUtils
+public static class CopyUtils
 {
     /// <summary>
     /// A null or blank target is returned unchanged, with null becoming "".
     /// </summary>
-    public static string GetNewFileName(string target, RenameSetting renameSetting = null)
+    public static string GetNewFileName(this string target, RenameSetting renameSetting = null)
     {
         if (string.IsNullOrWhiteSpace(target))
         {

@@ -19,4 +19,9 @@ public enum ConflictOperationType
     SkipAll,
 
     Customize,
+
+    /// <summary>
+    /// No choice: a conflict row leaves its checks and new names as they are.
+    /// </summary>
+    None,
 }

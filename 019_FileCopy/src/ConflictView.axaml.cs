@@ -1,7 +1,6 @@
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
-using File.Base.Entry;
 using File.Copy.Properties;
 using System;
 
@@ -59,7 +58,7 @@ public partial class ConflictView : UserControl
 
         item.Click += (x, y) =>
         {
-            var window = new Components.SettingWindow();
+            var window = new SettingWindow();
             var parentWindow = this.GetLogicalParent<Window>();
             // Modal when an owning window is found; otherwise the settings window opens non-modal.
             if (parentWindow is not null)

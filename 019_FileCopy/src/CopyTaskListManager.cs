@@ -28,17 +28,17 @@ namespace File.Copy
             {
                 if (copyTask.CopyTask.IsEverythingDone)
                 {
-                    CopyingTaskModels.Remove(copyTask);
+                    Avalonia.Threading.Dispatcher.UIThread.Post(() => CopyingTaskModels.Remove(copyTask));
                 }
             };
             CopyTaskModels.Add(copyTask);
             CopyingTaskModels.Add(copyTask);
-            // Copying starts on a pool thread about one second later, so AddNewCopyTask returns at
-            // once with the task already listed.
+            // Copying starts about one second later, posted to the UI thread that owns the task's
+            // bound properties, so AddNewCopyTask returns at once with the task already listed.
             Task.Run(() =>
             {
                 Thread.Sleep(1000);
-                copyTask.BeginCopy(fileCopyOption);
+                Avalonia.Threading.Dispatcher.UIThread.Post(() => copyTask.BeginCopy(fileCopyOption));
             });
             return copyTask;
         }

@@ -220,6 +220,16 @@ namespace File.Copy
             set
             { this.RaiseAndSetIfChanged(ref _isFullModel, value); }
         }
+        private FileCopyStatus _copyStatus;
+        /// <summary>
+        /// The task's state for the list badge: the current entry's status while running.
+        /// </summary>
+        public FileCopyStatus CopyStatus
+        {
+            get => _copyStatus;
+            set
+            { this.RaiseAndSetIfChanged(ref _copyStatus, value); }
+        }
         private bool _showDetail = false;
         public bool ShowDetail
         {
@@ -243,13 +253,19 @@ namespace File.Copy
         {
 
             CopyTask = new FileCopyTask();
-            // Status changes refresh the view at once, not just on the next timer tick.
+            // Status changes refresh the view at once, not just on the next timer tick, and the
+            // detail tree is built again with every entry and its final status.
             CopyTask.CopyTaskStatusChanged += (s, e) =>
             {
-                UpdateStatus();
+                Avalonia.Threading.Dispatcher.UIThread.Post(() =>
+                {
+                    UpdateStatus();
+                    CreateFilesCopyDetail(CopyTask.RootEntry.Children);
+                });
             };
             CopyTask.BuildPathDone += (s, e) =>
             {
+                Avalonia.Threading.Dispatcher.UIThread.Post(() => CreateFilesCopyDetail(CopyTask.RootEntry.Children));
             };
 
             // Sample data for the designer preview only. It is never set at run time.
@@ -281,13 +297,13 @@ namespace File.Copy
         }
         private void _timer_Elapsed(object? sender, ElapsedEventArgs e)
         {
-            UpdateStatus();
+            Avalonia.Threading.Dispatcher.UIThread.Post(UpdateStatus);
         }
 
         /// <summary>
-        /// Called from the timer's thread-pool thread and from CopyTaskStatusChanged, so property
-        /// change notices can come from a non-UI thread. It copies the task state into the bindable
-        /// properties, and a stopped task overrides several of them.
+        /// Posted to the UI thread by the timer and by CopyTaskStatusChanged, so bound properties
+        /// change there. It copies the task state into the bindable properties, and a stopped task
+        /// overrides several of them.
         /// </summary>
         private void UpdateStatus()
         {
@@ -297,6 +313,9 @@ namespace File.Copy
             // CurrentFileCopyEntry may be null. The "as string ?? """ keeps the text non-null
             // whatever the converter returns.
             CurrentOperation = EnumToLocalizedStringConverter.Instance.Convert(CopyTask.CurrentFileCopyEntry?.Status, this.CurrentOperation.GetType(), null, System.Globalization.CultureInfo.CurrentCulture) as string ?? "";
+            CopyStatus = CopyTask.IsStoped
+                ? (CopyTask.IsUserStop ? FileCopyStatus.UserAbort : CopyTask.HasError ? FileCopyStatus.Error : FileCopyStatus.Completed)
+                : CopyTask.WaitUserAction ? FileCopyStatus.WaitUserAction : CopyTask.CurrentFileCopyEntry?.Status ?? FileCopyStatus.None;
 
             // Once stopped, the current-file fields are blanked even if CurrentFileCopyEntry still
             // points at the last file.

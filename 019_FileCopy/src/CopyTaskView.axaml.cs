@@ -73,8 +73,10 @@ public partial class CopyTaskView : UserControl, INotifyPropertyChanged
 
     protected override void OnUnloaded(RoutedEventArgs e)
     {
-        // Closing or removing the view stops the copy job, so a job does not outlive its view.
-        this.Model?.Stop();
+        // Closing a task's own window stops its job, so the job does not outlive it; the list's
+        // full view only shows tasks, and choosing another one leaves this one running.
+        if (!IsFullModel)
+            this.Model?.Stop();
         base.OnUnloaded(e);
     }
 

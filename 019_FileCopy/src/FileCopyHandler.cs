@@ -324,7 +324,10 @@ namespace File.Copy
                 }
                 // Set before the move so that Execute turns it into Completed.
                 _fileCopyEntry.Status = FileCopyStatus.Moving;
-                System.IO.File.Move(_fileCopyEntry.Source, _fileCopyEntry.Target);
+                if (_fileCopyEntry.IsFolder)
+                    Directory.Move(_fileCopyEntry.Source, _fileCopyEntry.Target);
+                else
+                    System.IO.File.Move(_fileCopyEntry.Source, _fileCopyEntry.Target);
             }
             else
             {

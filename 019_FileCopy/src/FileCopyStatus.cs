@@ -13,4 +13,8 @@ public enum FileCopyStatus
     Error,
     UserAbort,
     WaitUserAction,
+    /// <summary>
+    /// Queued for a worker; the only status FileCopyHandler runs.
+    /// </summary>
+    Waiting,
 }

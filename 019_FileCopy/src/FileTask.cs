@@ -131,9 +131,9 @@ public class FileCopyTask
                  Option.ConflictOperationForAll == ConflictOperationType.Customize))
                 continue;
 
-            // The status is reset to None so the worker runs the entry again. It is dequeued by
+            // The status is reset to Waiting so the worker runs the entry again. It is dequeued by
             // workers that are still polling.
-            fileCopyEntry.Status = FileCopyStatus.None;
+            fileCopyEntry.Status = FileCopyStatus.Waiting;
             _queue.Enqueue(fileCopyEntry);
             WaitUserActionFiles.Remove(fileCopyEntry);
         }
@@ -249,7 +249,7 @@ public class FileCopyTask
         }
 
         // Calculate relative path from source root
-        var relativePath = currentDir.Replace(parentDirPath, "", StringComparison.OrdinalIgnoreCase);
+        var relativePath = currentDir.Substring(parentDirPath.Length);
         if (relativePath.StartsWith(Path.DirectorySeparatorChar))
             relativePath = relativePath.Substring(1);
 
@@ -294,7 +294,7 @@ public class FileCopyTask
             {
                 Id = parentEntry.Children.Count,
                 Source = subDir,
-                Target = Path.Combine(currentTargetPath, Path.Combine(currentTargetPath, Path.GetFileName(subDir))),
+                Target = Path.Combine(currentTargetPath, Path.GetFileName(subDir)),
                 IsFolder = true
             };
             AddFileCopyEntry(parentEntry, child);
@@ -316,21 +316,17 @@ public class FileCopyTask
 
     private void HandleDirectoryError(string dirPath, string targetPath, Exception e, FileCopyEntry parentEntry)
     {
-        // Log error
-        if (_fileNameSet.Count == 0 && !_fileNameSet.Contains(dirPath))
+        // Log error; AddFileCopyEntry counts the Error entry.
+        var folderCopyEntry = new FileCopyEntry
         {
-            Interlocked.Increment(ref _fileCountWithError);
-            var folderCopyEntry = new FileCopyEntry
-            {
-                Id = parentEntry.Children.Count,
-                IsFolder = true,
-                Source = dirPath,
-                Target = targetPath,
-                ErrorMessage = e.Message,
-                Status = FileCopyStatus.Error
-            };
-            AddFileCopyEntry(parentEntry, folderCopyEntry);
-        }
+            Id = parentEntry.Children.Count,
+            IsFolder = true,
+            Source = dirPath,
+            Target = targetPath,
+            ErrorMessage = e.Message,
+            Status = FileCopyStatus.Error
+        };
+        AddFileCopyEntry(parentEntry, folderCopyEntry);
 
         Logger.Error(e);
     }
@@ -357,7 +353,7 @@ public class FileCopyTask
 
         var fileEntry = new FileCopyEntry
         {
-            Id = RootEntry.Children.Count,
+            Id = parentEntry.Children.Count,
             Source = filePath,
             Target = targetFilePath,
             FileSize = fileSize
@@ -367,19 +363,24 @@ public class FileCopyTask
     }
 
     /// <summary>
-    /// Only entries with status None are queued. Error entries are counted but never run. Folders
-    /// never add to the file totals.
+    /// Only entries with status None are queued, as Waiting. Error entries are counted but never
+    /// run. Folders never add to the file totals. A delete has no target.
     /// </summary>
     private void AddFileCopyEntry(FileCopyEntry parentEntry, FileCopyEntry fileCopyEntry)
     {
+        if (Option.Operation == Operation.Delete)
+            fileCopyEntry.Target = "";
         parentEntry.Children.Add(fileCopyEntry);
         if (fileCopyEntry.Status == FileCopyStatus.None)
+        {
+            fileCopyEntry.Status = FileCopyStatus.Waiting;
             _queue.Enqueue(fileCopyEntry);
+        }
 
         if (fileCopyEntry.Status == FileCopyStatus.Error)
-            FileCountWithError++;
+            Interlocked.Increment(ref _fileCountWithError);
 
-        if (string.IsNullOrWhiteSpace(fileCopyEntry.Source))
+        if (!string.IsNullOrWhiteSpace(fileCopyEntry.Source))
             _fileNameSet.Add(fileCopyEntry.Source);
 
         if (!fileCopyEntry.IsFolder)
@@ -437,8 +438,9 @@ public class FileCopyTask
             if (!_queue.TryDequeue(out fce))
             {
                 // Queue is empty, check if we're building paths or waiting for user action
-                // If not building and not waiting for user action, then we're done
-                if (!_building && !WaitUserAction)
+                // If not building, not waiting for user action and nothing was requeued meanwhile,
+                // then we're done
+                if (!_building && !WaitUserAction && _queue.IsEmpty)
                     break;
 
                 // Wait a bit before checking again
