@@ -1,4 +1,6 @@
 using Avalonia.Controls;
+using Avalonia.Input;
+using Avalonia.Platform.Storage;
 using Avalonia.Interactivity;
 using File.Classify.Services;
 using File.Classify.ViewModels;
@@ -22,6 +24,34 @@ namespace File.Classify
             // Set after the XAML loads; the inner view takes its DataContext from
             // MainContentViewModel on this object.
             DataContext = new MainWindowViewModel();
+            AddHandler(DragDrop.DropEvent, OnDrop);
+        }
+
+        /// <summary>
+        /// Files dropped on the window are classified by the rules.
+        /// </summary>
+        private async void OnDrop(object? sender, DragEventArgs e)
+        {
+            var paths = e.Data.GetFiles()?.Select(item => item.TryGetLocalPath()).OfType<string>().ToArray();
+            if (paths is { Length: > 0 } && DataContext is MainWindowViewModel viewModel)
+            {
+                await viewModel.MainContentViewModel.HandleDroppedFiles(paths);
+            }
+        }
+
+        private void MinimizeButton_Click(object? sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState.Minimized;
+        }
+
+        private void MaximizeButton_Click(object? sender, RoutedEventArgs e)
+        {
+            WindowState = WindowState == WindowState.Maximized ? WindowState.Normal : WindowState.Maximized;
+        }
+
+        private void CloseButton_Click(object? sender, RoutedEventArgs e)
+        {
+            Close();
         }
     }
 }

@@ -255,7 +255,7 @@ namespace File.Classify.Models
         }
 
         /// <summary>
-        /// Splits on both separators and rejoins with the platform one; empty segments are kept, so
+        /// Splits on '/' and '\' and rejoins with the platform separator; empty segments are kept, so
         /// leading or doubled separators survive. Substituted values holding separators, such as
         /// SourcePath, become several segments.
         /// </summary>
@@ -265,7 +265,7 @@ namespace File.Classify.Models
             var invalidPathChars = Path.GetInvalidPathChars();
             var invalidFileNameChars = Path.GetInvalidFileNameChars();
 
-            var parts = path.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            var parts = path.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, '\\');
             
             for (int i = 0; i < parts.Length; i++)
             {

@@ -144,6 +144,10 @@ public class ClassificationEngine
 
     private bool IsWildcardMatch(string actual, string pattern, bool caseSensitive)
     {
+        // A ';' list such as "jpg;jpeg;png" matches when any of its patterns does.
+        if (pattern.Contains(';'))
+            return pattern.Split(';').Any(p => IsWildcardMatch(actual, p, caseSensitive));
+
         try
         {
             // Regex.Escape turns * and ? into \* and \?, which are then swapped for their regex

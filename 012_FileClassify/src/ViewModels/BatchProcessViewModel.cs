@@ -137,7 +137,7 @@ public class BatchProcessViewModel : ViewModelBase, IDisposable
 
     private void SelectFolder()
     {
-        var selectedPath = "C:\\Users\\Public\\Downloads";
+        var selectedPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads");
         SourcePath = selectedPath;
         StatusMessage = "已选择源文件夹";
     }

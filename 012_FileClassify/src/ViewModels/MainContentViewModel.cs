@@ -372,6 +372,9 @@ public class MainContentViewModel : ViewModelBase
     {
         Dispatcher.UIThread.InvokeAsync(() =>
         {
+            // HandleDroppedFiles has already listed the task: move it to the top instead of
+            // listing it twice, which also redraws its new status.
+            RecentTasks.Remove(task);
             RecentTasks.Insert(0, task);
 
             // 限制任务列表大小

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using File.Classify.Models;
 using ReactiveUI;
+using FileInfo = File.Classify.Models.FileInfo;
 
 namespace File.Classify.ViewModels;
 
@@ -22,6 +23,7 @@ public class RuleEditorViewModel : ViewModelBase
     private int _priority = 100;
     private bool _isEnabled = true;
     private bool _createFolder = true;
+    private string _testResult = string.Empty;
 
     private readonly VariableSystem _variableSystem;
     private ClassificationRule _rule;
@@ -130,6 +132,15 @@ public class RuleEditorViewModel : ViewModelBase
     }
 
     /// <summary>
+    /// 测试目标路径的结果
+    /// </summary>
+    public string TestResult
+    {
+        get => _testResult;
+        set => SetProperty(ref _testResult, value);
+    }
+
+    /// <summary>
     /// 条件集合
     /// </summary>
     public ObservableCollection<MatchConditionViewModel> Conditions { get; }
@@ -187,6 +198,14 @@ public class RuleEditorViewModel : ViewModelBase
     public void TestPathCommand()
     {
         TestPath();
+    }
+
+    /// <summary>
+    /// 在目标路径末尾插入变量
+    /// </summary>
+    public void InsertVariableCommand(string variable)
+    {
+        TargetPath += variable;
     }
 
     /// <summary>
@@ -318,10 +337,11 @@ public class RuleEditorViewModel : ViewModelBase
 
         try
         {
-            _variableSystem.ResolvePath(TargetPath, sampleFileInfo);
+            TestResult = _variableSystem.ResolvePath(TargetPath, sampleFileInfo);
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            TestResult = ex.Message;
         }
     }
 

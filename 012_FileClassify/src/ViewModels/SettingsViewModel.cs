@@ -213,7 +213,7 @@ public class SettingsViewModel : ViewModelBase
 
     private async Task ImportConfiguration()
     {
-        var filePath = "C:\\config.json";
+        var filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "config.json");
 
         try
         {
@@ -231,7 +231,7 @@ public class SettingsViewModel : ViewModelBase
 
     private async Task ExportConfiguration()
     {
-        var filePath = "C:\\exported_config.json";
+        var filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "exported_config.json");
 
         try
         {
