@@ -65,12 +65,12 @@ namespace File.Classify.Models
                 ["UserName"] = _ => Environment.UserName,
                 ["ComputerName"] = _ => Environment.MachineName,
                 ["TempPath"] = _ => Path.GetTempPath(),
-                ["Desktop"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
-                ["Documents"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+                ["Desktop"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.DoNotVerify),
+                ["Documents"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify),
                 ["Downloads"] = _ => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"),
-                ["Pictures"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures),
-                ["Music"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyMusic),
-                ["Videos"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyVideos),
+                ["Pictures"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.DoNotVerify),
+                ["Music"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyMusic, Environment.SpecialFolderOption.DoNotVerify),
+                ["Videos"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyVideos, Environment.SpecialFolderOption.DoNotVerify),
                 
                 // GUID和随机数
                 ["GUID"] = _ => Guid.NewGuid().ToString(),

@@ -61,17 +61,23 @@ public class ClassificationService : IDisposable
     }
 
     /// <summary>
-    /// 依次执行任务，返回成功与失败的个数
+    /// 在后台线程依次执行任务，返回成功与失败的个数；TaskCompleted 也在该线程触发
     /// </summary>
-    public async Task<(int SuccessCount, int FailureCount)> ExecuteTasksAsync(IEnumerable<ClassificationTask> tasks)
+    public Task<(int SuccessCount, int FailureCount)> ExecuteTasksAsync(IEnumerable<ClassificationTask> tasks)
+    {
+        var taskList = tasks.ToList();
+        return Task.Run(() => ExecuteTasks(taskList));
+    }
+
+    private (int SuccessCount, int FailureCount) ExecuteTasks(List<ClassificationTask> tasks)
     {
         int successCount = 0, failureCount = 0;
-        foreach (var task in tasks.ToList())
+        foreach (var task in tasks)
         {
             task.Status = ClassificationTaskStatus.Processing;
             try
             {
-                await Task.Run(() => ExecuteTask(task));
+                ExecuteTask(task);
                 task.Status = ClassificationTaskStatus.Completed;
                 successCount++;
             }
