@@ -22,8 +22,16 @@ public class ViewTests
         button.Command.Execute(button.CommandParameter);
         var vm = (RuleEditorViewModel)window.DataContext;
         Assert.Equal("/x{Year}", vm.TargetPath);
+        vm.AddConditionCommand();
+        vm.Conditions[0].Value = "pdf";
+        window.UpdateLayout();
+        var combos = window.GetLogicalDescendants().OfType<ComboBox>().ToList();
+        Assert.Equal(3, combos.Count);
+        combos[1].SelectedIndex = 1;
+        Assert.Equal(ConditionType.FileExtension, vm.Conditions[0].Type);
         vm.SaveCommand();
         Assert.Same(rule, saved);
         Assert.Equal("/x{Year}", rule.TargetPath);
+        Assert.Equal("pdf", Assert.Single(rule.Conditions).Value);
     }
 }

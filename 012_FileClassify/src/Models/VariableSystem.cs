@@ -95,21 +95,22 @@ namespace File.Classify.Models
             // 匹配 {VariableName} 格式的变量
             const string pattern = @"\{([^}]+)\}";
             
-            // ':' is tested before '|', so a group that holds both goes to the conditional form.
+            // '|' is tested before ':', so formats that hold a ':' (substr:, replace:) reach the
+            // formatted form.
             var result = Regex.Replace(path, pattern, match =>
             {
                 var variableName = match.Groups[1].Value;
-                
-                // 检查是否包含默认值或条件
-                if (variableName.Contains(':'))
-                {
-                    return ResolveConditionalVariable(variableName, fileInfo);
-                }
                 
                 // 检查是否包含格式化选项
                 if (variableName.Contains('|'))
                 {
                     return ResolveFormattedVariable(variableName, fileInfo);
+                }
+                
+                // 检查是否包含默认值或条件
+                if (variableName.Contains(':'))
+                {
+                    return ResolveConditionalVariable(variableName, fileInfo);
                 }
                 
                 // 简单变量替换
