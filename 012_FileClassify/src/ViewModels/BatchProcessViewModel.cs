@@ -286,11 +286,12 @@ public class BatchProcessViewModel : ViewModelBase, IDisposable
 
     /// <summary>
     /// TaskCompleted may arrive off the UI thread, so counters are updated through the dispatcher.
+    /// Invoke waits for the update, so all of them land before the final status message.
     /// </summary>
     private void OnTaskCompleted(object? sender, ClassificationTask task)
     {
         // 在UI线程更新进度
-        Dispatcher.UIThread.InvokeAsync(() =>
+        Dispatcher.UIThread.Invoke(() =>
         {
             ProcessedFiles++;
             
