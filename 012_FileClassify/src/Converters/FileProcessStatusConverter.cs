@@ -7,33 +7,18 @@ using File.Classify.Models;
 namespace File.Classify.Converters;
 
 /// <summary>
-/// 处理状态转文字；绑定到画刷（如任务图标的底色）时转成状态的颜色
+/// 任务状态转颜色（任务图标的底色）：完成为绿，失败为红，处理中为蓝，其余为灰
 /// </summary>
 public class FileProcessStatusConverter : IValueConverter
 {
     public object? Convert(object? value, Type targetType, object? parameter, CultureInfo culture)
     {
-        if (typeof(IBrush).IsAssignableFrom(targetType))
-        {
-            return value switch
-            {
-                true or ClassificationTaskStatus.Completed => Brushes.MediumSeaGreen,
-                ClassificationTaskStatus.Failed => Brushes.IndianRed,
-                ClassificationTaskStatus.Processing => Brushes.SteelBlue,
-                _ => Brushes.Gray
-            };
-        }
-
         return value switch
         {
-            true => "已匹配",
-            false => "无匹配",
-            ClassificationTaskStatus.Pending => "待处理",
-            ClassificationTaskStatus.Processing => "处理中",
-            ClassificationTaskStatus.Completed => "已完成",
-            ClassificationTaskStatus.Failed => "失败",
-            ClassificationTaskStatus.Cancelled => "已取消",
-            _ => string.Empty
+            ClassificationTaskStatus.Completed => Brushes.MediumSeaGreen,
+            ClassificationTaskStatus.Failed => Brushes.IndianRed,
+            ClassificationTaskStatus.Processing => Brushes.SteelBlue,
+            _ => Brushes.Gray
         };
     }
 
