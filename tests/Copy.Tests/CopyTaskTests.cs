@@ -222,4 +222,38 @@ public class CopyTaskTests
         WaitFor(() => task.CopyTask.IsEverythingDone);
         Assert.Equal("alpha", System.IO.File.ReadAllText(Path.Combine(target, "a.txt")));
     }
+
+    [AvaloniaFact]
+    public void ChoosingAnotherTaskLeavesItRunningAndClosingItsOwnWindowStopsIt()
+    {
+        var root = NewFolder();
+        var source = Write(Path.Combine(root, "a.txt"), "alpha");
+        CopyTaskModel Paused()
+        {
+            var task = CopyTaskListManager.Instance.AddNewCopyTask(new FileCopyOption { Source = [source], Target = Path.Combine(root, "out") });
+            task.ExecutePause();
+            return task;
+        }
+        var first = Paused();
+        var second = Paused();
+        var view = new CopyViewFull();
+        var window = new Avalonia.Controls.Window { Content = view };
+        window.Show();
+        view.Model.CurrentCopyTask = first;
+        Dispatcher.UIThread.RunJobs();
+        view.Model.CurrentCopyTask = second;
+        Dispatcher.UIThread.RunJobs();
+        window.Close();
+        Dispatcher.UIThread.RunJobs();
+        Assert.False(first.CopyTask.IsUserStop);
+        Assert.False(second.CopyTask.IsUserStop);
+
+        var own = new CopyTaskWindow { DataContext = first };
+        own.Show();
+        Dispatcher.UIThread.RunJobs();
+        own.Close();
+        Dispatcher.UIThread.RunJobs();
+        Assert.True(first.CopyTask.IsUserStop);
+        second.Stop();
+    }
 }
