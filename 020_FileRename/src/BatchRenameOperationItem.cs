@@ -435,11 +435,6 @@ public class BatchRenameOperationItem : ReactiveObject
 
     private string ApplyRemoveCharacters(string originalName)
     {
-        if (string.IsNullOrEmpty(FindText))
-        {
-            return originalName;
-        }
-
         string workingName = originalName;
         string extension = "";
 
@@ -529,11 +524,6 @@ public class BatchRenameOperationItem : ReactiveObject
 
     private string ApplySubstring(string originalName)
     {
-        if (string.IsNullOrEmpty(FindText))
-        {
-            return originalName;
-        }
-
         string workingName = originalName;
         string extension = "";
 
@@ -561,11 +551,6 @@ public class BatchRenameOperationItem : ReactiveObject
 
     private string ApplyInsertCharacters(string originalName)
     {
-        if (string.IsNullOrEmpty(FindText))
-        {
-            return originalName;
-        }
-
         string workingName = originalName;
         string extension = "";
 

@@ -102,7 +102,7 @@ namespace File.Rename.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Insert Date.
+        ///   Looks up a localized string similar to Insert Time.
         /// </summary>
         public static string InsertTime {
             get {
