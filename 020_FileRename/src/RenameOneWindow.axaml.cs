@@ -20,9 +20,14 @@ public partial class RenameOneWindow : Window
     protected override void OnKeyDown(KeyEventArgs e)
     {
         base.OnKeyDown(e);
-        // Enter closes the window and is marked handled so it goes no further.
+        // Enter applies the name when Apply is enabled, closes the window and is marked handled so
+        // it goes no further (this runs before the default Apply button would see the key).
         if (e.Key == Key.Enter)
         {
+            if (RenameOneView.Model.IsApplyEnable)
+            {
+                RenameOneView.Model.ApplyChanges();
+            }
             Close();
             e.Handled = true;
         }
