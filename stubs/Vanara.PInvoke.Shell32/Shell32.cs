@@ -218,15 +218,15 @@ public static class Shell32
     /// <summary>Reads the zero-separated list that ends with an empty string.</summary>
     private static List<string> ReadPaths(IntPtr pFrom)
     {
+        // Marshal's "Auto" strings are UTF-16 on Windows and UTF-8 elsewhere.
         var paths = new List<string>();
-        var charSize = Marshal.SystemDefaultCharSize;
         for (var p = pFrom; p != IntPtr.Zero;)
         {
             var s = Marshal.PtrToStringAuto(p);
             if (string.IsNullOrEmpty(s))
                 break;
             paths.Add(s);
-            p += charSize == 1 ? Encoding.UTF8.GetByteCount(s) + 1 : (s.Length + 1) * charSize;
+            p += OperatingSystem.IsWindows() ? (s.Length + 1) * 2 : Encoding.UTF8.GetByteCount(s) + 1;
         }
         return paths;
     }
