@@ -68,11 +68,12 @@ namespace System.Windows.Media
     {
     }
 
+    /// <summary>No picture is shown here, so the angle goes nowhere.</summary>
     public sealed class RotateTransform : Transform
     {
-        public RotateTransform(double angle) => Angle = angle;
-
-        public double Angle { get; }
+        public RotateTransform(double angle)
+        {
+        }
     }
 }
 

@@ -19,11 +19,6 @@ public static class Gdi32
         public ushort biPlanes;
         public ushort biBitCount;
         public uint biCompression;
-        public uint biSizeImage;
-        public int biXPelsPerMeter;
-        public int biYPelsPerMeter;
-        public uint biClrUsed;
-        public uint biClrImportant;
     }
 
     public struct BITMAPINFO

@@ -100,8 +100,6 @@ public static class Shell32
     {
         public HICON hIcon;
         public int iIcon;
-        public uint dwAttributes;
-        public string szDisplayName;
         public string szTypeName;
     }
 

@@ -56,11 +56,6 @@ public static class User32
 
     public class ICONINFO
     {
-        public bool fIcon;
-        public int xHotspot;
-        public int yHotspot;
-        public HBITMAP hbmMask;
-        public HBITMAP hbmColor;
     }
 
     public static HMENU CreatePopupMenu() => HMENU.NULL;
