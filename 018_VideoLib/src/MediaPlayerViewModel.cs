@@ -145,10 +145,10 @@ namespace VideoLib
             PackIconPhosphorIconsKind.PauseCircle : PackIconPhosphorIconsKind.PlayCircle;
 
         /// <summary>
-        /// Stored under "MediaPlayerViewModel.Volume"; falls back to 0 when no Setting instance
-        /// exists.
+        /// Stored under "MediaPlayerViewModel.Volume"; 50 when nothing is stored or no Setting
+        /// instance exists.
         /// </summary>
-        private int _volume = Setting.Instance?.GetSetting<int>(nameof(MediaPlayerViewModel) + "." +nameof(Volume), 0) ?? 0;
+        private int _volume = Setting.Instance?.GetSetting<int>(nameof(MediaPlayerViewModel) + "." +nameof(Volume), 50) ?? 50;
         public int Volume
         {
             get => _volume;

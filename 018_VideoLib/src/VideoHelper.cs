@@ -80,8 +80,8 @@ public class VideoHelper
 
             // Capture frame
             return await FFMpeg.SnapshotAsync(
-                inputFile: videoPath,
-                outputFile: outputImagePath,
+                input: videoPath,
+                output: outputImagePath,
                 size: null,
                 captureTime: TimeSpan.FromSeconds(seekSeconds)
             );

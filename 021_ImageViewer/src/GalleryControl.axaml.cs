@@ -20,6 +20,9 @@ public partial class GalleryControl : UserControl
         // loads is still picked up.
         DataContextChanged += GalleryControl_DataContextChanged;
         InitializeComponent();
+        // A pressed tile selects its own item.
+        AddHandler(GalleryItemControl.ItemSelectedEvent, (s, e) =>
+            Model?.SelectContent((e.Source as GalleryItemControl)?.GalleryItemControlModel));
     }
 
     private void GalleryControl_DataContextChanged(object sender, EventArgs e)

@@ -47,5 +47,7 @@ public partial class GalleryItemControl: UserControl {
 
     public GalleryItemControl() {
         this.InitializeComponent();
+        PointerPressed += GalleryItemControl_PointerPressed;
+        DataContextChanged += GalleryItemControl_DataContextChanged;
     }
 }

@@ -2,7 +2,6 @@ using System.Diagnostics.CodeAnalysis;
 using Avalonia.Media;
 using Avalonia.Media.Imaging;
 using ReactiveUI;
-using UI.Extensions;
 
 namespace ImageViewer;
 

@@ -70,6 +70,7 @@ namespace ImageViewer
             DataContextChanged += ImageViewerControl_DataContextChanged;
             SizeChanged += ImageViewerControl_SizeChanged;
             InitializeComponent();
+            InitializeZoom();
 
             // Tunnel routing lets this handler see the wheel before the scroll viewer inside does,
             // and because it marks the event handled, every wheel action goes through

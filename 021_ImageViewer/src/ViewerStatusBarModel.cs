@@ -116,6 +116,40 @@ namespace ImageViewer
             set => this.RaiseAndSetIfChanged(ref _isNextEnable, value);
         }
 
+        /// <summary>
+        /// These pass through to ImageSetting; its change is raised again under the same name.
+        /// </summary>
+        [JsonIgnore]
+        public bool WheelZoom
+        {
+            get => ImageSetting.WheelZoom;
+            set => ImageSetting.WheelZoom = value;
+        }
+        [JsonIgnore]
+        public bool GalleryVisible
+        {
+            get => ImageSetting.GalleryVisible;
+            set => ImageSetting.GalleryVisible = value;
+        }
+        [JsonIgnore]
+        public bool ShowVideo
+        {
+            get => ImageSetting.ShowVideo;
+            set => ImageSetting.ShowVideo = value;
+        }
+        [JsonIgnore]
+        public bool IsImageInformationVisible
+        {
+            get => ImageSetting.IsImageInformationVisible;
+            set => ImageSetting.IsImageInformationVisible = value;
+        }
+        [JsonIgnore]
+        public double Scale
+        {
+            get => ImageSetting.Scale;
+            set => ImageSetting.Scale = value;
+        }
+
         public ViewerStatusBarModel()
         {
             // The shared setting holds a reference to this model through this subscription.
@@ -124,6 +158,7 @@ namespace ImageViewer
 
         private void ViewerStatusBarModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
+            this.RaisePropertyChanged(e.PropertyName);
             if(e.PropertyName == nameof(ImageSetting.Scale))
             {
                 // The cast truncates toward zero rather than rounding, so a Scale of 1.259 shows

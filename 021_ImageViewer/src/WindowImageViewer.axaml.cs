@@ -61,6 +61,10 @@ namespace ImageViewer
             {
                 Model.GalleryControlModel.SelectPrev();
             };
+            Model.ViewerStatusBarModel.FullScreenClicked += (s, e) =>
+            {
+                WindowState = WindowState == WindowState.FullScreen ? WindowState.Normal : WindowState.FullScreen;
+            };
         }
 
         private void ViewerToolBarModel_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)

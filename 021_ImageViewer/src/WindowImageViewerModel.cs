@@ -10,9 +10,7 @@ namespace ImageViewer
             get { return ImageBrowserControlModel.FullFileName; }
             set
             {
-                // This line runs before ImageBrowserControlModel.FullFileName is assigned, so it
-                // reads the value that is about to be replaced.
-                ViewerToolBarModel.FullFileName = ImageBrowserControlModel.FullFileName;
+                ViewerToolBarModel.FullFileName = value;
                 ImageBrowserControlModel.FullFileName = value;
                 ImageInformationControlModel.FullFileName = value;
                 GalleryControlModel.CurrentFullFileName = value;

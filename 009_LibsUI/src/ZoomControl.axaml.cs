@@ -4,7 +4,7 @@ using Avalonia.Data;
 using System;
 using System.Globalization;
 
-namespace Writer.UI
+namespace Libs.UI
 {
     public partial class ZoomControl : UserControl
     {
