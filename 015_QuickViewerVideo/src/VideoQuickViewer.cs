@@ -41,7 +41,7 @@ public class VideoQuickViewer : QuickView.Common.QuickViewer
                 return false;
 
             var videoPlayerPath = Path.Combine(exeFolder, "VideoPlayer.exe");
-            if (!File.Exists(videoPlayerPath))
+            if (!System.IO.File.Exists(videoPlayerPath))
                 return false;
             var startInfo = new ProcessStartInfo(videoPlayerPath);
             // ArgumentList quotes each entry, so a path containing spaces reaches the player as

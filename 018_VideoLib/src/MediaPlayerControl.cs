@@ -99,7 +99,7 @@ public class MediaPlayerControl : NativeControlHost
     /// </summary>
     public void PlayFile(string filePath)
     {
-        if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+        if (string.IsNullOrEmpty(filePath) || !System.IO.File.Exists(filePath))
         {
             return;
         }

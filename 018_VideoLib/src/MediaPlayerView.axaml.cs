@@ -53,7 +53,7 @@ namespace VideoLib
 
             // The handler stops the timer itself, so it fires once per start.
             // MediaPlayer_MouseMove restarts it on each real movement.
-            _timer = new Timer(2000);
+            _timer = new System.Timers.Timer(2000);
             _timer.Elapsed += (sender, e) =>
             {
                 _timer?.Stop();
@@ -69,7 +69,7 @@ namespace VideoLib
             };
             _timer?.Start();
 
-            _timerPlaying = new Timer(100);
+            _timerPlaying = new System.Timers.Timer(100);
             _timerPlaying.Elapsed += (sender, e) =>
             {
                 try
@@ -326,7 +326,7 @@ namespace VideoLib
         }
         public void PlayFile(string filePath)
         {
-            if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+            if (string.IsNullOrEmpty(filePath) || !System.IO.File.Exists(filePath))
             {
                 return;
             }

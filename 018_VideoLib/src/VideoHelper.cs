@@ -44,7 +44,7 @@ public class VideoHelper
 
     public static double GetVideoRotation(string videoPath)
     {
-        if (!File.Exists(videoPath))
+        if (!System.IO.File.Exists(videoPath))
             return 0;
 
         var profile = new VideoProfile(videoPath);
@@ -65,7 +65,7 @@ public class VideoHelper
     /// </summary>
     public static async Task<bool> CaptureScreenshotAsync(string videoPath, string outputImagePath, int seekSeconds = 1)
     {
-        if (!File.Exists(videoPath) || string.IsNullOrWhiteSpace(outputImagePath))
+        if (!System.IO.File.Exists(videoPath) || string.IsNullOrWhiteSpace(outputImagePath))
             return false;
 
         var dir = Path.GetDirectoryName(outputImagePath);

@@ -173,7 +173,7 @@ namespace ImageViewer
                 // than the previous file.
                 model.ImageViewerControlModel.ImageSource = null;
                 // Nothing is loaded for an empty or missing path, and IsLoading is not set.
-                if (string.IsNullOrEmpty(fullFileName) || File.Exists(fullFileName) == false)
+                if (string.IsNullOrEmpty(fullFileName) || System.IO.File.Exists(fullFileName) == false)
                 {
                     return;
                 }
