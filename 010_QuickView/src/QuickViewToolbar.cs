@@ -23,14 +23,14 @@ public partial class QuickViewToolbar : UserControl
 
     private void OpenFile_Click(object sender, RoutedEventArgs e)
     {
-        if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
+        if (string.IsNullOrEmpty(FilePath) || !System.IO.File.Exists(FilePath))
             return;
 
         ShellOpenFile(FilePath, false);
     }
     private void OpenFileDialog_Click(object sender, RoutedEventArgs e)
     {
-        if (string.IsNullOrEmpty(FilePath) || !File.Exists(FilePath))
+        if (string.IsNullOrEmpty(FilePath) || !System.IO.File.Exists(FilePath))
             return;
 
         ShowOpenAsDialog(FilePath);

@@ -10,9 +10,9 @@ public partial class QuickViewWindow : NewWindow
 {
     #region Fields
 
-    private QuickViewer? _quickViewer;
+    private QuickView.Common.QuickViewer? _quickViewer;
 
-    public QuickViewer? QuickViewer
+    public QuickView.Common.QuickViewer? QuickViewer
     {
         get => _quickViewer;
         set

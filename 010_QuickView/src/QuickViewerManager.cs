@@ -11,7 +11,7 @@ public class QuickViewerManager
 {
     public const string QuickViewerDllPrefix = "QuickViewer.";
 
-    public List<QuickViewer> QuickViewers { get; set; } = [];
+    public List<QuickView.Common.QuickViewer> QuickViewers { get; set; } = [];
 
     public ContextObject ContextObject { get; set; } = new();
 
@@ -33,7 +33,7 @@ public class QuickViewerManager
             return;
         }
 
-        var manager = new PluginManager<QuickViewer>(runningdir);
+        var manager = new PluginManager<QuickView.Common.QuickViewer>(runningdir);
         manager.OnInstanceCreated += (s, e) =>
         {
             if (e.Instance is not null)
@@ -54,7 +54,7 @@ public class QuickViewerManager
         QuickViewers.Sort((x, y) => x.Priority - y.Priority);
     }
 
-    public void AddQuickViewer(QuickViewer viewer)
+    public void AddQuickViewer(QuickView.Common.QuickViewer viewer)
     {
         if (viewer is null)
         {
@@ -66,10 +66,10 @@ public class QuickViewerManager
 
     #endregion
 
-    public QuickViewer? GetQuickViewer(string filePath)
+    public QuickView.Common.QuickViewer? GetQuickViewer(string filePath)
     {
         // An empty path or a missing file returns null without asking any viewer.
-        if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+        if (string.IsNullOrEmpty(filePath) || !System.IO.File.Exists(filePath))
         {
             return null;
         }
@@ -111,7 +111,7 @@ public class QuickViewerManager
             Logger.Error(ex);
         }
     }
-    private void ViewInQuickView(string filePath, QuickViewer viewer)
+    private void ViewInQuickView(string filePath, QuickView.Common.QuickViewer viewer)
     {
         var _quickViewWindow = new QuickViewWindow
         {
@@ -125,9 +125,11 @@ public class QuickViewerManager
         // the viewer would draw into the previous window's panel.
         ContextObject.ViewerParentControl = _quickViewWindow.ViewerParentControl;
 
-        viewer.View(filePath, ContextObject);
-
-        _quickViewWindow.Show();
+        // A viewer that can't show the file leaves the window unshown.
+        if (viewer.View(filePath, ContextObject))
+        {
+            _quickViewWindow.Show();
+        }
     }
 
     public bool IsSupportedQuickView(string? filePath)
