@@ -313,6 +313,7 @@ namespace VideoLib
                                         .Where(f => VideoHelper.IsVideo(f) || VideoHelper.IsAudio(f))
                                         .OrderBy(f => f)
                                         .ToList();
+                        Model.Files.Clear();
                         Model.Files.AddRange(files);
                         // If filePath is not in the list, IndexOf returns -1.
                         Model.CurrentFileIndex = Model.Files.IndexOf(filePath);

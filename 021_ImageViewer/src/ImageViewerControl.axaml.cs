@@ -879,7 +879,10 @@ namespace ImageViewer
             // returned.
             Dispatcher.UIThread.InvokeAsync(() =>
             {
-                mediaPlayerCtrl.GetLogicalDescendants().OfType<MediaPlayerView>().FirstOrDefault()?.PlayFile(Model.FullFileName);
+                var player = mediaPlayerCtrl.GetLogicalDescendants().OfType<MediaPlayerView>().FirstOrDefault();
+                player?.PlayFile(Model.FullFileName);
+                // The player lists the folder's media files, so it knows the file for a video.
+                player?.UpdateFolderFiles(Model.FullFileName);
             });
             return true;
         }
