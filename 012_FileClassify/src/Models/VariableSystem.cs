@@ -65,12 +65,12 @@ namespace File.Classify.Models
                 ["UserName"] = _ => Environment.UserName,
                 ["ComputerName"] = _ => Environment.MachineName,
                 ["TempPath"] = _ => Path.GetTempPath(),
-                ["Desktop"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
-                ["Documents"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments),
+                ["Desktop"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.Desktop, Environment.SpecialFolderOption.DoNotVerify),
+                ["Documents"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments, Environment.SpecialFolderOption.DoNotVerify),
                 ["Downloads"] = _ => Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Downloads"),
-                ["Pictures"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures),
-                ["Music"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyMusic),
-                ["Videos"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyVideos),
+                ["Pictures"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyPictures, Environment.SpecialFolderOption.DoNotVerify),
+                ["Music"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyMusic, Environment.SpecialFolderOption.DoNotVerify),
+                ["Videos"] = _ => Environment.GetFolderPath(Environment.SpecialFolder.MyVideos, Environment.SpecialFolderOption.DoNotVerify),
                 
                 // GUID和随机数
                 ["GUID"] = _ => Guid.NewGuid().ToString(),
@@ -95,21 +95,22 @@ namespace File.Classify.Models
             // 匹配 {VariableName} 格式的变量
             const string pattern = @"\{([^}]+)\}";
             
-            // ':' is tested before '|', so a group that holds both goes to the conditional form.
+            // '|' is tested before ':', so formats that hold a ':' (substr:, replace:) reach the
+            // formatted form.
             var result = Regex.Replace(path, pattern, match =>
             {
                 var variableName = match.Groups[1].Value;
-                
-                // 检查是否包含默认值或条件
-                if (variableName.Contains(':'))
-                {
-                    return ResolveConditionalVariable(variableName, fileInfo);
-                }
                 
                 // 检查是否包含格式化选项
                 if (variableName.Contains('|'))
                 {
                     return ResolveFormattedVariable(variableName, fileInfo);
+                }
+                
+                // 检查是否包含默认值或条件
+                if (variableName.Contains(':'))
+                {
+                    return ResolveConditionalVariable(variableName, fileInfo);
                 }
                 
                 // 简单变量替换
@@ -255,7 +256,7 @@ namespace File.Classify.Models
         }
 
         /// <summary>
-        /// Splits on both separators and rejoins with the platform one; empty segments are kept, so
+        /// Splits on '/' and '\' and rejoins with the platform separator; empty segments are kept, so
         /// leading or doubled separators survive. Substituted values holding separators, such as
         /// SourcePath, become several segments.
         /// </summary>
@@ -265,7 +266,7 @@ namespace File.Classify.Models
             var invalidPathChars = Path.GetInvalidPathChars();
             var invalidFileNameChars = Path.GetInvalidFileNameChars();
 
-            var parts = path.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            var parts = path.Split(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar, '\\');
             
             for (int i = 0; i < parts.Length; i++)
             {
