@@ -48,6 +48,9 @@ namespace VideoLib
             mediaPlayer.MouseMove += MediaPlayer_MouseMove;
             mediaPlayer.MediaStateChanged += MediaPlayer_MediaStateChanged;
 
+            // Without a native player window (the stand-in here) no window messages come, and the
+            // pointer over the video area reveals the controls the same way.
+            videoGrid.PointerMoved += (s, e) => MediaPlayer_MouseMove(s, e.GetPosition(mediaPlayer));
             toolBar.PointerEntered += ToolBar_PointerEntered;
             toolBar.PointerExited += ToolBar_PointerExited;
 
