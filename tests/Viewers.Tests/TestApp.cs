@@ -15,6 +15,25 @@ public class TestApp : Application
         .UseHeadless(new AvaloniaHeadlessPlatformOptions { UseHeadlessDrawing = false });
 }
 
+public static class UiWait
+{
+    /// <summary>
+    /// Runs the UI thread's queued jobs until the condition holds (false after 10 s).
+    /// </summary>
+    public static bool Until(Func<bool> condition)
+    {
+        var end = DateTime.Now.AddSeconds(10);
+        while (!condition())
+        {
+            if (DateTime.Now > end)
+                return false;
+            Avalonia.Threading.Dispatcher.UIThread.RunJobs();
+            Thread.Sleep(10);
+        }
+        return true;
+    }
+}
+
 /// <summary>
 /// A fresh folder under the temp folder for one test's files.
 /// </summary>
@@ -35,6 +54,25 @@ public sealed class TempFolder : IDisposable
         var format = name.EndsWith(".png") ? SkiaSharp.SKEncodedImageFormat.Png : SkiaSharp.SKEncodedImageFormat.Jpeg;
         using var data = bitmap.Encode(format, 90);
         System.IO.File.WriteAllBytes(File(name), data.ToArray());
+        return File(name);
+    }
+
+    /// <summary>
+    /// Writes a short video (or, for .mp3, a tone) with ffmpeg, or copies the streams of source;
+    /// extra arguments go before the output name.
+    /// </summary>
+    public string Media(string name, string source = null, params string[] extra)
+    {
+        var args = source != null ? new List<string> { "-i", source, "-c", "copy" }
+            : name.EndsWith(".mp3") ? ["-f", "lavfi", "-i", "sine=frequency=440:duration=1"]
+            : ["-f", "lavfi", "-i", "testsrc=duration=2:size=160x120:rate=10", "-pix_fmt", "yuv420p"];
+        args.InsertRange(0, ["-v", "error", "-y"]);
+        args.AddRange(extra);
+        args.Add(File(name));
+        var startInfo = new System.Diagnostics.ProcessStartInfo("ffmpeg");
+        args.ForEach(startInfo.ArgumentList.Add);
+        using var process = System.Diagnostics.Process.Start(startInfo);
+        process.WaitForExit();
         return File(name);
     }
 
