@@ -23,7 +23,7 @@ public class BookMarkMargin : AbstractMargin {
   /// Fills a 16-wide bar beside each visible line that has a bookmark; nothing is drawn while
   /// visual lines are invalid.
   /// </summary>
-  protected void OnRender(DrawingContext drawingContext) {
+  public override void Render(DrawingContext drawingContext) {
     TextView textView = TextView;
     if (textView is { VisualLinesValid: true }) {
       foreach (VisualLine line in textView.VisualLines) {

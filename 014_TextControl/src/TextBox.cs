@@ -19,7 +19,7 @@ using System.Runtime.InteropServices;
 using Avalonia.Interactivity;
 using Avalonia.Styling;
 using Avalonia.Media;
-using AvaloniaEdit.Utils;
+
 using CheckLib;
 using EditorCore;
 using AvaloniaEdit.Folding;
@@ -160,6 +160,10 @@ namespace TextControl
             {
                 scrollPreview.Initialize(textEditor);
             }
+            else
+            {
+                ((Visual)scrollPreview).IsVisible = false;
+            }
             #endregion
 
             #region AvaloniaEdit设置项
@@ -167,6 +171,16 @@ namespace TextControl
             textEditor.Options.EnableHyperlinks = false;
             textEditor.Options.EnableEmailHyperlinks = false;
             textEditor.Options.EnableTextDragDrop = true;
+            // The Insert key switches overwrite mode, and EditorInfo.IsInsertMode follows it.
+            textEditor.Options.AllowToggleOverstrikeMode = true;
+            textEditor.TextArea.GetObservable(TextArea.OverstrikeModeProperty).Subscribe(overstrike => EditorInfo.IsInsertMode = !overstrike);
+            textEditor.TextArea.LeftMargins.Insert(0, new BookMarkMargin(this));
+            textEditor.DocumentChanged += (s, e) =>
+            {
+                if (e.OldDocument != null) e.OldDocument.Changed -= Document_Changed;
+                if (e.NewDocument != null) e.NewDocument.Changed += Document_Changed;
+            };
+            SetupKeyBindings();
 
             #endregion 
 
@@ -327,6 +341,7 @@ namespace TextControl
         protected override void TextControlConfig_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             UpdateConfig();
+            UpdateFoldingSetting(EditorInfo.SyntaxLanguage?.Aliases?.FirstOrDefault());
         }
 
 
@@ -382,6 +397,10 @@ namespace TextControl
             else if (e.PropertyName == "Scale")
             {
                 textEditor.FontSize = GetFontSize();
+            }
+            else if (e.PropertyName == "IsInsertMode")
+            {
+                textEditor.TextArea.OverstrikeMode = !EditorInfo.IsInsertMode;
             }
         }
 
@@ -752,6 +771,7 @@ namespace TextControl
                 _textMateInstallation?.SetGrammar(scopeName);
                 textEditor.UpdateLayout();
             }
+            UpdateFoldingSetting(language?.Aliases?.FirstOrDefault());
            
         }
 
@@ -1079,6 +1099,7 @@ namespace TextControl
         
         private void Document_Changed(object sender, DocumentChangeEventArgs e)
         {
+            UpdateBookmarkPositions(e);
             UpdateFolding();
         }
 
@@ -1099,6 +1120,11 @@ namespace TextControl
                 Model.Bookmarks[line] = new BookMark(line, offset, "");
             }
             textEditor.TextArea.TextView.InvalidateVisual();
+            // The margin draws the marks, so it is redrawn too.
+            foreach (var margin in textEditor.TextArea.LeftMargins.OfType<BookMarkMargin>())
+            {
+                margin.InvalidateVisual();
+            }
         }
 
         private void GotoNextBookmark()
@@ -1148,6 +1174,7 @@ namespace TextControl
             
             foreach (var bookmark in updatedBookmarks)
             {
+                bookmark.Offset = Math.Clamp(bookmark.Offset, 0, doc.TextLength);
                 int newLine = doc.GetLineByOffset(bookmark.Offset).LineNumber;
                 bookmark.LineNumber = newLine;
                 // Bookmarks are re-keyed by their new line. If two end up on one line, the later
@@ -1333,7 +1360,7 @@ namespace TextControl
 
         public override void SetEditorFocus()
         {
-            textEditor?.TextArea?.Focus(NavigationMethod.None, KeyModifiers.None);
+            textEditor?.TextArea?.Focus(NavigationMethod.Unspecified, KeyModifiers.None);
         }
 
         #endregion
