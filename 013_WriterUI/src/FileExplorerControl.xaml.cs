@@ -52,7 +52,11 @@ namespace Writer.UI
         public static readonly RoutedEvent<FileSelectedEventArgs> FileSelectedEvent =
     RoutedEvent.Register<FileExplorerControl, FileSelectedEventArgs>("FileSelected", RoutingStrategies.Bubble);
 
-        public event EventHandler<FileSelectedEventArgs>? FileSelected;
+        public event EventHandler<FileSelectedEventArgs>? FileSelected
+        {
+            add => AddHandler(FileSelectedEvent, value);
+            remove => RemoveHandler(FileSelectedEvent, value);
+        }
         public event EventHandler? HideThis;
         /// <summary>
         /// This only raises HideThis; the handler decides how the panel is hidden.

@@ -491,7 +491,7 @@ public partial class MainWindow : NewWindow
 
     private void OnCheck(object sender, RoutedEventArgs e)
     {
-        editorArea.Check(CommandName.Check);
+        editorArea.Check(CommandName.通用检查);
     }
 
     private void DragOver(object sender, DragEventArgs e)

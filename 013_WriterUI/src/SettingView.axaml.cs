@@ -7,7 +7,7 @@ using Writer.UI.Properties;
 
 namespace Writer.UI;
 
-public class SettingView : UserControl
+public partial class SettingView : UserControl
 {
     public SettingView()
     {
@@ -15,28 +15,6 @@ public class SettingView : UserControl
         DataContext = WriterConfig.Instance;
         InitializeComponent();
     }
-
-    [ExcludeFromCodeCoverage]
-    public void InitializeComponent(bool loadXaml = true)
-    {
-        if (loadXaml)
-        {
-            AvaloniaXamlLoader.Load(this);
-        }
-
-        var nameScope = this.FindNameScope();
-
-        fileMenu = nameScope?.Find<CheckBox>("fileMenu");
-        folderMenu = nameScope?.Find<CheckBox>("folderMenu");
-    }
-
-    #region 组件
-
-    internal CheckBox fileMenu;
-
-    internal CheckBox folderMenu;
-
-    #endregion
 
     private void ResetEditor_Click(object sender, RoutedEventArgs e)
     {
