@@ -16,7 +16,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using System.Threading;
 using System.Text.Json.Serialization;
-using DiffCheck;
 using Avalonia;
 using System.Collections.Generic;
 using System.Linq;
