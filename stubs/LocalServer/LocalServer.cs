@@ -1,7 +1,8 @@
 // Stand-in for the project's web services, which can't be reached here: a small server on
 // 127.0.0.1 (port 5180 unless "--urls" says otherwise) with one route table. It serves the update
 // feed that AutoUpdater reads (feed/<product>/appcast.xml, or the folder given by "--feed") and the
-// check-update URL, where a program reports its installed version.
+// check-update URL, where a program reports its installed version, and the text-check and
+// sign-in API of CheckLib (CheckApi.cs).
 using System.Collections.Concurrent;
 
 namespace LocalServer;
