@@ -38,24 +38,28 @@ public partial class WriterApp : Application
     }
 
     /// <summary>
-    /// Read once at the start: Writer.UI.appsettings.json beside the program may set any of the web
-    /// addresses of ConstDefine and ConstDefineChecker that can be set, by property name. Without
-    /// the file the built-in addresses stay.
+    /// Read once at the start: Writer.UI.appsettings.json beside the program may set the web
+    /// addresses of ConstDefine and ConstDefineChecker, one object for each class, by property
+    /// name. Without the file the built-in addresses stay.
     /// </summary>
     public static void LoadUrlSettings()
     {
-        Dictionary<string, string> settings;
+        Dictionary<string, Dictionary<string, string>> settings;
         try
         {
-            settings = JsonSerializer.Deserialize<Dictionary<string, string>>(CheckJson.LoadConfigFile(false, "Writer.UI"));
+            settings = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(CheckJson.LoadConfigFile(false, "Writer.UI"));
         }
         catch (Exception)
         {
             return;
         }
-        foreach (var (key, value) in settings ?? [])
+        foreach (var type in new[] { typeof(ConstDefine), typeof(ConstDefineChecker) })
         {
-            foreach (var type in new[] { typeof(ConstDefine), typeof(ConstDefineChecker) })
+            if (settings?.TryGetValue(type.Name, out var values) != true)
+            {
+                continue;
+            }
+            foreach (var (key, value) in values)
             {
                 var property = type.GetProperty(key);
                 if (property?.CanWrite == true)

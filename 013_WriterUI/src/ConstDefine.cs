@@ -19,13 +19,13 @@ public static class ConstDefine
     /// These URLs are built once, when the type is first used. Later changes to ProductName do not
     /// update them.
     /// </summary>
-    public static string UrlAppCast { get; } = $"{UrlWebRoot}/m/update/{ProductName.ToLower()}/appcast.xml";
+    public static string UrlAppCast { get; set; } = $"{UrlWebRoot}/m/update/{ProductName.ToLower()}/appcast.xml";
 
     public static string UrlHome { get; set; } = $"{UrlWebRoot}/";
     
     public static string UrlVip { get; set; } = $"{UrlWebRoot}/vip/?from=app&product={ProductName.ToLower()}";
 
-    public static string UrlCheckUpdate { get; } = $"{UrlWebRoot}/m/update/check/?product={ProductName.ToLower()}";
+    public static string UrlCheckUpdate { get; set; } = $"{UrlWebRoot}/m/update/check/?product={ProductName.ToLower()}";
 
     public static string UrlLogin { get; set; } = $"{UrlWebRoot}/login/";
 

@@ -24,7 +24,7 @@ public static class ConstDefineChecker
     
     public static string UrlVip { get; set; } = $"{UrlWebRoot}/vip/?from=app&product={ProductName}";
 
-    public static string UrlCheckUpdate { get; } = $"{UrlWebRoot}/m/update/check/?product={ProductName}";
+    public static string UrlCheckUpdate { get; set; } = $"{UrlWebRoot}/m/update/check/?product={ProductName}";
 
     public static string UrlLogin { get; set; } = $"{UrlWebRoot}/login/";
 
