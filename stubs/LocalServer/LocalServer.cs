@@ -36,7 +36,8 @@ public static class LocalServer
             var path = Path.Combine(feed, product, "appcast.xml");
             return System.IO.File.Exists(path) ? Results.File(path, "application/xml") : Results.NotFound();
         });
-        // CheckLib's text-check and sign-in API (the Writer) belongs in this table too.
+        // CheckLib's text-check and sign-in API (the Writer).
+        CheckApi.Map(app);
         return app;
     }
 }
