@@ -11,10 +11,19 @@ public class TestApp : Application
 {
     public override void Initialize()
     {
-        // Settings and sign-in state go to a folder of the test run, not the user's.
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "WriterTests", "config-" + Guid.NewGuid().ToString("N")));
         Styles.Add(new FluentTheme());
         Styles.Add(new StyleInclude(new Uri("avares://Writer.Tests/")) { Source = new Uri("avares://AvaloniaEdit/Themes/Fluent/AvaloniaEdit.xaml") });
+    }
+
+    /// <summary>
+    /// Settings and sign-in state go to a folder of the test run, not the user's.
+    /// </summary>
+    [System.Runtime.CompilerServices.ModuleInitializer]
+    internal static void UseOwnConfigFolder()
+    {
+        var folder = Path.Combine(Path.GetTempPath(), "WriterTests", "config-" + Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(folder);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
     }
 
     public static AppBuilder BuildAvaloniaApp() =>
