@@ -19,7 +19,6 @@ using System.Runtime.InteropServices;
 using Avalonia.Interactivity;
 using Avalonia.Styling;
 using Avalonia.Media;
-
 using CheckLib;
 using EditorCore;
 using AvaloniaEdit.Folding;
