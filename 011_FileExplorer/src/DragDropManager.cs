@@ -129,7 +129,7 @@ namespace File.Explorer
         /// A drag starts only once per left-button hold. The first move with the button down only
         /// records the anchor, because press and release both clear it.
         /// </summary>
-        private void OnPointerMoved(object? sender, PointerEventArgs e)
+        private async void OnPointerMoved(object? sender, PointerEventArgs e)
         {
             if(e.GetCurrentPoint(sender as Control).Properties.IsLeftButtonPressed==false)
             {
@@ -181,15 +181,19 @@ namespace File.Explorer
                 if (Vanara.PInvoke.User32.GetCursorPos(out var cursorPosition))
                 {
                     var nHeight=Vanara.PInvoke.User32.GetSystemMetrics(Vanara.PInvoke.User32.SystemMetric.SM_CYCURSOR);
-                    if(_dropOverlay!=null)
+                    Avalonia.Threading.Dispatcher.UIThread.Post(() =>
                     {
-                        _dropOverlay.Position = new PixelPoint(cursorPosition.x, cursorPosition.y + nHeight);
-                    }
+                        if(_dropOverlay!=null)
+                        {
+                            _dropOverlay.Position = new PixelPoint(cursorPosition.x, cursorPosition.y + nHeight);
+                        }
+                    });
                 }
             }, null, DragOverDelayMs, DragOverDelayMs);
 
-            BeginDragFile(e, selectedFiles, DragDropEffects);
+            await BeginDragFile(e, selectedFiles, DragDropEffects);
 
+            timer.Dispose();
             _dropOverlay?.Hide();
 
             _pointPressed = null;

@@ -161,8 +161,8 @@ namespace File.Explorer
                 return;
             }
 
-            // This handler acts only on AddFavorite and ignores every other command.
-            if (command == MenuCommand.AddFavorite)
+            // This handler acts only on PinFolder and ignores every other command.
+            if (command == MenuCommand.PinFolder)
             {
                 foreach (var item in items)
                 {

@@ -266,7 +266,6 @@ namespace File.Explorer
             shellContextMenu = new ShellContextMenu(icm6);
 
             var menuHandle = CreatePopupMenu();
-            CreatePopupMenu();
 
             // Command IDs start at 0, so an item's wID is the offset that InvokeCommand expects
             // without any adjustment.

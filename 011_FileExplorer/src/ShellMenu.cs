@@ -588,8 +588,10 @@ namespace File.Explorer
             var btnPaste = CreateButton(Resource.Paste + FileHotkey.Instance.GetHotKeyString("HOT_ID_FILE_PASTE", "\t\t"), PackIconPhosphorIconsKind.Clipboard, panel, null, isClipboardEmpty);
             btnPaste.Click += (sender, args) => {
                 CloseContextMenu(sender);
-                // Paste targets the first selected path.
-                FileOperation.Paste(fullPaths.FirstOrDefault());
+                // Paste targets the first selected folder, or the folder that holds the first
+                // selected file.
+                var folder = fullPaths.FirstOrDefault();
+                FileOperation.Paste(System.IO.Directory.Exists(folder) ? folder : System.IO.Path.GetDirectoryName(folder));
             };
 
             var btnRename = CreateButton(Resource.Rename + FileHotkey.Instance.GetHotKeyString("HOT_ID_FILE_RENAME", "\t\t"), PackIconPhosphorIconsKind.CursorText, panel, null, isEnabled);
