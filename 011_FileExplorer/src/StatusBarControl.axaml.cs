@@ -56,8 +56,8 @@ public partial class StatusBarControl : UserControl
         // Rebuilt on every opening so the radio checks match the current settings; this also
         // replaces the placeholder item declared in the markup.
         flyout.Items.Clear();
-        // Items appear in the enum's value order.
-        foreach (SortByType sortBy in System.Enum.GetValues(typeof(SortByType)))
+        // Items appear in the enum's value order, each value once (some have two names).
+        foreach (SortByType sortBy in System.Enum.GetValues(typeof(SortByType)).Cast<SortByType>().Distinct())
         {
             // The header falls back to the enum name when no resource string matches it.
             var item = new MenuItem
