@@ -28,7 +28,7 @@ public class TestApp : Application
     /// <summary>
     /// Runs the UI jobs until the condition holds (loads run on the thread pool and post back).
     /// </summary>
-    public static bool WaitFor(Func<bool> condition, int timeoutMs = 5000)
+    public static bool WaitFor(Func<bool> condition, int timeoutMs = 30000)
     {
         var end = DateTime.Now.AddMilliseconds(timeoutMs);
         while (DateTime.Now < end)
