@@ -1,6 +1,11 @@
 using System.ComponentModel;
 using System.Reflection;
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Headless;
+using Avalonia.Input;
+using Avalonia.Input.Raw;
 using Avalonia.Headless.XUnit;
 using Avalonia.Interactivity;
 using Avalonia.LogicalTree;
@@ -153,6 +158,76 @@ public class FileOperationTests
         menu.Items.OfType<MenuItem>().First(m => m.Header as string == Resource.PinFolder)
             .RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
         Assert.Equal([selected], explorer.Model.FileExplorerSetting.PinFolderItems.Select(p => p.FullPath));
+        window.Close();
+    }
+
+    private static (Window, FileExplorer, FolderRootItem) OpenPane(string path)
+    {
+        var explorer = new FileExplorer(new FileExplorerSetting { FullPath = path });
+        var window = new Window { Width = 1000, Height = 600, Content = explorer };
+        GlobalParam.Instance.WindowMain = window;
+        window.Show();
+        return (window, explorer, explorer.Model.FileItemsViewerModel.FileListViewModel.FolderRootItem);
+    }
+
+    [AvaloniaFact]
+    public void HotkeysCopyPasteNewFolderAndDeleteInThePane()
+    {
+        var root = MakeFolder("src/a.txt", "src/b.txt", "dst/x.txt");
+        var (window, explorer, folder) = OpenPane(Path.Combine(root, "src"));
+        File.Explorer.Main.Init2(window);
+        Assert.True(WaitFor(() => folder.Children.Count == 2));
+        var grid = window.GetVisualDescendants().OfType<DataGrid>().First();
+        grid.SelectedIndex = 0;
+        grid.Focus();
+        window.KeyPressQwerty(PhysicalKey.C, RawInputModifiers.Control);
+
+        explorer.Model.FileExplorerSetting.FullPath = Path.Combine(root, "dst");
+        Assert.True(WaitFor(() => folder.FullPath == Path.Combine(root, "dst") && folder.Children.Count == 1));
+        // A click beside the rows: nothing selected, the keys act on the folder shown.
+        var blank = window.GetVisualDescendants().OfType<DataGrid>().First().TranslatePoint(new Point(300, 300), window)!.Value;
+        window.MouseDown(blank, MouseButton.Left);
+        window.MouseUp(blank, MouseButton.Left);
+        window.KeyPressQwerty(PhysicalKey.V, RawInputModifiers.Control);
+        Assert.True(WaitFor(() => System.IO.File.Exists(Path.Combine(root, "dst", "a.txt")), 10000));
+        // The copy task's window took the focus: back to the list.
+        window.Activate();
+        window.MouseDown(blank, MouseButton.Left);
+        window.MouseUp(blank, MouseButton.Left);
+        window.KeyPressQwerty(PhysicalKey.N, RawInputModifiers.Control | RawInputModifiers.Shift);
+        Assert.True(Directory.Exists(Path.Combine(root, "dst", Resource.NewFolderName)));
+
+        Assert.True(WaitFor(() => folder.Children.Count == 3));
+        grid = window.GetVisualDescendants().OfType<DataGrid>().First();
+        grid.SelectedItem = folder.Children.First(c => c.Name == "x.txt");
+        grid.Focus();
+        window.KeyPressQwerty(PhysicalKey.Delete, RawInputModifiers.None);
+        Assert.True(WaitFor(() => window.OwnedWindows.Count == 1));
+        Assert.IsType<File.Explorer.Dialogs.DeleteConfirmationDialog>(window.OwnedWindows[0]);
+        window.Close();
+    }
+
+    [AvaloniaFact]
+    public void DropOnTheListOffersCopyMoveShortcutAndCopies()
+    {
+        var dst = MakeFolder("x.txt");
+        var file = Path.Combine(MakeFolder("drop.txt"), "drop.txt");
+        var (window, _, folder) = OpenPane(dst);
+        Assert.True(WaitFor(() => folder.Children.Count == 1));
+        var opened = new List<ContextMenu>();
+        MenuBase.OpenedEvent.AddClassHandler<ContextMenu>((m, e) => opened.Add(m));
+
+        var data = new DataObject();
+        data.Set(DataFormats.Files, new[] { window.StorageProvider.TryGetFileFromPathAsync(new Uri(file)).Result! });
+        var point = window.GetVisualDescendants().OfType<DataGrid>().First().TranslatePoint(new Point(300, 300), window)!.Value;
+        window.DragDrop(point, RawDragEventType.DragEnter, data, DragDropEffects.Copy | DragDropEffects.Move, RawInputModifiers.None);
+        window.DragDrop(point, RawDragEventType.Drop, data, DragDropEffects.Copy | DragDropEffects.Move, RawInputModifiers.None);
+        Assert.True(WaitFor(() => opened.Count == 1));
+        var items = opened[0].Items.OfType<MenuItem>().ToList();
+        Assert.Equal([Resource.DragDrop_Copy, Resource.DragDrop_Move, Resource.DragDrop_CreateShortcut, Resource.DragDrop_Cancel], items.Select(m => m.Header));
+        items[0].RaiseEvent(new RoutedEventArgs(MenuItem.ClickEvent));
+        Assert.True(WaitFor(() => System.IO.File.Exists(Path.Combine(dst, "drop.txt")), 10000));
+        Assert.True(System.IO.File.Exists(file));
         window.Close();
     }
 }
