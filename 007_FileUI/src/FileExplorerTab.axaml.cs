@@ -158,6 +158,7 @@ public partial class FileExplorerTab : UserControl
             }
 
             searchControl.BeginSearch();
+            return Model.SelectedTabItem;
         }
 
         // With no path given, the selected tab's path is used. No tab is created unless that
@@ -267,9 +268,10 @@ public partial class FileExplorerTab : UserControl
                 }
             }
 
+            // An empty path means My Computer, which the setting reads back on Windows only.
             var fileExplorerSetting = new FileExplorerSetting()
             {
-                FullPath = fullPath,
+                FullPath = string.IsNullOrWhiteSpace(fullPath) ? SettingDefine.VirtualPathMyComputer : fullPath,
                 HighlightFullPath = highlightFullPath,
             };
             return CreateNewTabFromSetting(fileExplorerSetting);

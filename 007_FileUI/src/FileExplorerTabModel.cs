@@ -286,7 +286,7 @@ namespace File.UI
         }
         public void OpenPathInNewTab(TabInfo tabInfo)
         {
-
+            FileExplorerTab?.CreateNewExplorer(tabInfo?.FullPath);
         }
 
         public void OpenPathInExplorer(TabInfo tabInfo)
@@ -316,6 +316,8 @@ namespace File.UI
             {
                 return;
             }
+            FavoriteSetting.Instance.FavoriteRootItem.Children.Add(new FavoriteItem(Path.GetFileName(fullName), fullName));
+            FavoriteSetting.Instance.Save();
         }
 
         public void OpenInNewWindow(TabInfo tabInfo)
@@ -331,7 +333,7 @@ namespace File.UI
             {
                 // 程序本身的路径
                 FileName = Process.GetCurrentProcess().MainModule?.FileName,
-                ArgumentList = { "-NewWindow", path ?? string.Empty },
+                ArgumentList = { "-NewWindow", "/e," + path },
 
                 UseShellExecute = false, // 禁用Shell调用，支持跨平台
             };

@@ -34,11 +34,11 @@ namespace File.UI
                         // changes. Other property changes are ignored.
                         _fileExplorer.Model.FileItemsViewerModel.FileListViewModel.FolderRootItem.PropertyChanged += (s, e) =>
                         {
-                            if (e.PropertyName == nameof(File.Model.FileItem.Title))
+                            if (e.PropertyName == nameof(FolderRootItem.Title))
                             {
                                 this.Header = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem?.Title;
                             }
-                            else if (e.PropertyName == nameof(File.Model.FileItem.FullPath))
+                            else if (e.PropertyName == nameof(FolderRootItem.FullPath))
                             {
                                 this.FullPath = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem.FullPath;
                             }
