@@ -142,6 +142,7 @@ namespace File.UI
         {
             // A tab always enters Tabs, plus one of the pinned or unpinned lists.
             Tabs.Add(tabInfo);
+            tabInfo.IsPinned = isPinned;
             if (isPinned == true)
             {
                 PinnedTabs.Add(tabInfo);
