@@ -1,0 +1,7 @@
+namespace File.Search;
+
+public enum SearchType
+{
+    FileNameSearch,
+    Everything,
+}
