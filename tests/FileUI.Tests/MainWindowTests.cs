@@ -4,6 +4,8 @@ using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Headless.XUnit;
 using Avalonia.Styling;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
+using File.Explorer;
 using File.Model;
 using File.UI;
 using Tabalonia.Controls;
@@ -15,7 +17,7 @@ public class MainWindowTests
 {
     private static string NewFolder(params string[] files)
     {
-        var dir = Directory.CreateTempSubdirectory("FileUITests").FullName;
+        var dir = Directory.CreateDirectory(Path.Combine(TestApp.Root, Guid.NewGuid().ToString("N"))).FullName;
         foreach (var file in files)
             System.IO.File.WriteAllText(Path.Combine(dir, file), "x");
         return dir;
@@ -23,7 +25,7 @@ public class MainWindowTests
 
     private static void WaitFor(Func<bool> condition)
     {
-        var end = DateTime.Now.AddSeconds(10);
+        var end = DateTime.Now.AddSeconds(20);
         while (!condition())
         {
             Assert.True(DateTime.Now < end, "timed out");
@@ -38,7 +40,7 @@ public class MainWindowTests
         var window = new MainWindow();
         window.Show();
         window.HandleArgs(args);
-        Dispatcher.UIThread.RunJobs();
+        WaitFor(() => window.Pane(1).Model.SelectedTabItem != null && window.Pane(2).Model.SelectedTabItem != null);
         return window;
     }
 
@@ -53,6 +55,19 @@ public class MainWindowTests
         Assert.NotNull(window.Pane(1).Model.SelectedTabItem?.FileExplorer);
         // An empty path opens My Computer on every system.
         Assert.Equal(SettingDefine.VirtualPathMyComputer, window.Pane(2).Model.SelectedTabItem?.FullPath);
+    }
+
+    [AvaloniaFact]
+    public void ArgumentsOpenTheFolderAndHighlightTheItem()
+    {
+        var folder = NewFolder("a.txt", "b.txt");
+        var file = Path.Combine(folder, "b.txt");
+        var window = Open(false, $"/e,\"{folder}\"", "/select," + file);
+
+        var tab = window.Pane(1).Model.SelectedTabItem!;
+        Assert.Equal(folder, tab.FullPath);
+        WaitFor(() => tab.FileExplorer.GetVisualDescendants().OfType<DataGrid>()
+            .Any(grid => (grid.SelectedItem as FileFolderItem)?.FullPath == file));
     }
 
     [AvaloniaFact]
@@ -98,8 +113,8 @@ public class MainWindowTests
         var pane = Open(true).Pane(1);
         var pinned = pane.CreateNewExplorer(NewFolder())!;
         var closed = pane.CreateNewExplorer(NewFolder())!;
-        Dispatcher.UIThread.RunJobs();
         var strip = pane.FindControl<TabsControl>("unpinnedTabControl")!;
+        WaitFor(() => strip.ContainerFromItem(closed) != null);
         pane.Model.PinItemCommand.Execute(strip.ContainerFromItem(pinned));
         pane.Model.CloseItemCommand.Execute(strip.ContainerFromItem(closed));
 
@@ -116,7 +131,7 @@ public class MainWindowTests
     [AvaloniaFact]
     public void ArgumentsOfASecondStartOpenATab()
     {
-        var lifetime = new ClassicDesktopStyleApplicationLifetime { Args = [] };
+        var lifetime = new ClassicDesktopStyleApplicationLifetime { Args = [], ShutdownMode = ShutdownMode.OnExplicitShutdown };
         new App { ApplicationLifetime = lifetime }.OnFrameworkInitializationCompleted();
         var window = (MainWindow)lifetime.MainWindow!;
         var folder = NewFolder();

@@ -14,8 +14,14 @@ public class TestApp : Application
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<TestApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
 
-    /// <summary>The program's settings go to a folder of this run, not the user's.</summary>
+    /// <summary>
+    /// The folders the tests open, and the program's settings, lie beside the tests: the explorer
+    /// reloads a folder whenever an entry is added to it, and the system's temporary folder changes
+    /// all the time.
+    /// </summary>
+    public static string Root { get; } = Path.Combine(AppContext.BaseDirectory, "TestFolders", Guid.NewGuid().ToString("N"));
+
     [ModuleInitializer]
-    internal static void UseTemporarySettingsFolder() =>
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateTempSubdirectory("FileUITests").FullName);
+    internal static void UseSettingsFolderOfThisRun() =>
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(Root, "config")).FullName);
 }
