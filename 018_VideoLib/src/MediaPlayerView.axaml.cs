@@ -48,12 +48,15 @@ namespace VideoLib
             mediaPlayer.MouseMove += MediaPlayer_MouseMove;
             mediaPlayer.MediaStateChanged += MediaPlayer_MediaStateChanged;
 
+            // Without a native player window (the stand-in here) no window messages come, and the
+            // pointer over the video area reveals the controls the same way.
+            videoGrid.PointerMoved += (s, e) => MediaPlayer_MouseMove(s, e.GetPosition(mediaPlayer));
             toolBar.PointerEntered += ToolBar_PointerEntered;
             toolBar.PointerExited += ToolBar_PointerExited;
 
             // The handler stops the timer itself, so it fires once per start.
             // MediaPlayer_MouseMove restarts it on each real movement.
-            _timer = new Timer(2000);
+            _timer = new System.Timers.Timer(2000);
             _timer.Elapsed += (sender, e) =>
             {
                 _timer?.Stop();
@@ -69,7 +72,7 @@ namespace VideoLib
             };
             _timer?.Start();
 
-            _timerPlaying = new Timer(100);
+            _timerPlaying = new System.Timers.Timer(100);
             _timerPlaying.Elapsed += (sender, e) =>
             {
                 try
@@ -313,6 +316,7 @@ namespace VideoLib
                                         .Where(f => VideoHelper.IsVideo(f) || VideoHelper.IsAudio(f))
                                         .OrderBy(f => f)
                                         .ToList();
+                        Model.Files.Clear();
                         Model.Files.AddRange(files);
                         // If filePath is not in the list, IndexOf returns -1.
                         Model.CurrentFileIndex = Model.Files.IndexOf(filePath);
@@ -326,7 +330,7 @@ namespace VideoLib
         }
         public void PlayFile(string filePath)
         {
-            if (string.IsNullOrEmpty(filePath) || !File.Exists(filePath))
+            if (string.IsNullOrEmpty(filePath) || !System.IO.File.Exists(filePath))
             {
                 return;
             }

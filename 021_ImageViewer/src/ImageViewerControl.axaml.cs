@@ -70,6 +70,7 @@ namespace ImageViewer
             DataContextChanged += ImageViewerControl_DataContextChanged;
             SizeChanged += ImageViewerControl_SizeChanged;
             InitializeComponent();
+            InitializeZoom();
 
             // Tunnel routing lets this handler see the wheel before the scroll viewer inside does,
             // and because it marks the event handled, every wheel action goes through
@@ -878,7 +879,10 @@ namespace ImageViewer
             // returned.
             Dispatcher.UIThread.InvokeAsync(() =>
             {
-                mediaPlayerCtrl.GetLogicalDescendants().OfType<MediaPlayerView>().FirstOrDefault()?.PlayFile(Model.FullFileName);
+                var player = mediaPlayerCtrl.GetLogicalDescendants().OfType<MediaPlayerView>().FirstOrDefault();
+                player?.PlayFile(Model.FullFileName);
+                // The player lists the folder's media files, so it knows the file for a video.
+                player?.UpdateFolderFiles(Model.FullFileName);
             });
             return true;
         }
