@@ -142,6 +142,7 @@ namespace File.UI
         {
             // A tab always enters Tabs, plus one of the pinned or unpinned lists.
             Tabs.Add(tabInfo);
+            tabInfo.IsPinned = isPinned;
             if (isPinned == true)
             {
                 PinnedTabs.Add(tabInfo);
@@ -286,7 +287,7 @@ namespace File.UI
         }
         public void OpenPathInNewTab(TabInfo tabInfo)
         {
-
+            FileExplorerTab?.CreateNewExplorer(tabInfo?.FullPath);
         }
 
         public void OpenPathInExplorer(TabInfo tabInfo)
@@ -316,6 +317,8 @@ namespace File.UI
             {
                 return;
             }
+            FavoriteSetting.Instance.FavoriteRootItem.Children.Add(new FavoriteItem(Path.GetFileName(fullName), fullName));
+            FavoriteSetting.Instance.Save();
         }
 
         public void OpenInNewWindow(TabInfo tabInfo)
@@ -331,7 +334,7 @@ namespace File.UI
             {
                 // 程序本身的路径
                 FileName = Process.GetCurrentProcess().MainModule?.FileName,
-                ArgumentList = { "-NewWindow", path ?? string.Empty },
+                ArgumentList = { "-NewWindow", "/e," + path },
 
                 UseShellExecute = false, // 禁用Shell调用，支持跨平台
             };
