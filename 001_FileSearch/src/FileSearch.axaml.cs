@@ -103,7 +103,7 @@ namespace File.Search
         }
         public async Task BeginSearch()
         {
-            if (Model == null || _searchManager == null || (string.IsNullOrEmpty(Model.SearchTextInPath) && string.IsNullOrEmpty(Model.SearchTextInPath)))
+            if (Model == null || _searchManager == null || (string.IsNullOrEmpty(Model.SearchTextInPath) && string.IsNullOrEmpty(Model.SearchTextInContent)))
             {
                 return;
             }

@@ -45,7 +45,7 @@ namespace File.Search
             this.ExtensionExclude = this.FileSearchModel?.FileExtensions?
             .Split(new[] { ';', '；' }, StringSplitOptions.RemoveEmptyEntries)
             .Where(ext => !string.IsNullOrEmpty(ext) && (ext.StartsWith("!") || ext.StartsWith("！")))
-            .Select(ext => ext.Trim().TrimStart('.').ToLower())
+            .Select(ext => ext.Trim().TrimStart('!', '！').TrimStart('.').ToLower())
             .ToList() ?? new List<string>();
 
         }
