@@ -158,6 +158,7 @@ public partial class FileExplorerTab : UserControl
             }
 
             searchControl.BeginSearch();
+            return Model.SelectedTabItem;
         }
 
         // With no path given, the selected tab's path is used. No tab is created unless that
