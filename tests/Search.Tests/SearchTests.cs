@@ -171,6 +171,10 @@ public class FileSearchControlTests
         control.GetVisualDescendants().OfType<NumericUpDown>().First().Value = 1;
         control.GetVisualDescendants().OfType<ComboBox>().First().SelectedIndex = (int)FileSizeUnit.KB;
         Assert.Equal(("!log", 1L, FileSizeUnit.KB), (control.Model.FileExtensions, control.Model.MinFileSize, control.Model.MinFileSizeUnit));
+        var pastYear = control.GetVisualDescendants().OfType<Button>().Single(b => Equals(b.Content, File.Search.Properties.Resource.FileSearch_PastYear));
+        pastYear.Command!.Execute(pastYear.CommandParameter);
+        Assert.Equal(control.Model.DateFrom, control.GetVisualDescendants().OfType<Ursa.Controls.DateTimePicker>().First().SelectedDate);
+        Assert.True(control.Model.DateFrom < DateTime.Now.AddDays(-300));
 
         boxes.Single(b => b.Name == "txtSearchInPath").Focus();
         window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.None);
