@@ -8,7 +8,13 @@ namespace Search.Tests;
 
 public class TestApp : Application
 {
-    public override void Initialize() => Styles.Add(new SemiTheme());
+    public override void Initialize()
+    {
+        Styles.Add(new SemiTheme());
+        // The explorer makes its default icons on the UI thread with its first item, as its panes
+        // do before any search; made first on a search's worker thread, that waits on itself.
+        _ = new File.Explorer.FolderItem(Path.GetTempPath());
+    }
 
     public static AppBuilder BuildAvaloniaApp() =>
         AppBuilder.Configure<TestApp>().UseHeadless(new AvaloniaHeadlessPlatformOptions());
