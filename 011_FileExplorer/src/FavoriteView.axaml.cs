@@ -1,3 +1,4 @@
+using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
@@ -10,7 +11,6 @@ using File.Explorer.Properties;
 using Avalonia.VisualTree;
 using System.ComponentModel;
 using Avalonia.Controls.Shapes;
-using File.Model.Properties;
 
 namespace File.Explorer;
 
