@@ -10,6 +10,8 @@ using AutoUpdater;
 using NetSparkleUpdater.Enums;
 
 [assembly: AvaloniaTestApplication(typeof(AutoUpdater.Tests.TestAppBuilder))]
+// The tests share one UI thread and wait on it by running its jobs: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace AutoUpdater.Tests;
 

@@ -4,6 +4,8 @@ using Avalonia.Headless;
 using Avalonia.Threading;
 
 [assembly: AvaloniaTestApplication(typeof(Explorer.Tests.TestApp))]
+// The tests share one UI thread and wait on it by running its jobs: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Explorer.Tests;
 

@@ -3,6 +3,8 @@ using Avalonia.Headless;
 using Avalonia.Themes.Fluent;
 
 [assembly: AvaloniaTestApplication(typeof(LibsUI.Tests.TestApp))]
+// The tests share one UI thread and wait on it by running its jobs: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace LibsUI.Tests;
 

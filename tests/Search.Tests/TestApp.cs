@@ -3,6 +3,8 @@ using Avalonia.Headless;
 using Semi.Avalonia;
 
 [assembly: AvaloniaTestApplication(typeof(Search.Tests.TestApp))]
+// The tests share one UI thread and wait on it by running its jobs: one test at a time.
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
 
 namespace Search.Tests;
 
