@@ -133,4 +133,37 @@ public class CheckJson
 
         return json;
     }
+
+    /// <summary>
+    /// Read once at the start: {assemblyName}.appsettings.json beside the program may set static
+    /// properties of the given classes, one object for each class, by property name. Without the
+    /// file the built-in values stay.
+    /// </summary>
+    public static void LoadStaticSettings(string assemblyName, params Type[] types)
+    {
+        Dictionary<string, Dictionary<string, string>>? settings;
+        try
+        {
+            settings = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(LoadConfigFile(false, assemblyName));
+        }
+        catch (Exception)
+        {
+            return;
+        }
+        foreach (var type in types)
+        {
+            if (settings?.TryGetValue(type.Name, out var values) != true)
+            {
+                continue;
+            }
+            foreach (var (key, value) in values!)
+            {
+                var property = type.GetProperty(key);
+                if (property?.CanWrite == true)
+                {
+                    property.SetValue(null, value);
+                }
+            }
+        }
+    }
 }

@@ -12,10 +12,10 @@ namespace File.Model
         public static string UrlWebRoot { get; } = $"https://pelvator.example";
         /// <summary>
         /// Built from ProductName once, when the type initializes; changing ProductName afterwards
-        /// leaves these URLs unchanged.
+        /// leaves these URLs unchanged. File.UI.appsettings.json may set them.
         /// </summary>
-        public static string UrlAppCast { get; } = $"{UrlWebRoot}/m/update/{ProductName.ToLower()}/appcast.xml";
-        public static string UrlCheckUpdate { get; } = $"{UrlWebRoot}/m/update/check/?product={ProductName.ToLower()}";
+        public static string UrlAppCast { get; set; } = $"{UrlWebRoot}/m/update/{ProductName.ToLower()}/appcast.xml";
+        public static string UrlCheckUpdate { get; set; } = $"{UrlWebRoot}/m/update/check/?product={ProductName.ToLower()}";
         /// <summary>
         /// Virtual locations are this prefix plus a name. FileExplorerSetting uses MyComputer as
         /// the Windows default for an empty path.

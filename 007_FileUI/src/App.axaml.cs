@@ -23,6 +23,8 @@ public partial class App : Application
     {
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
+            // File.UI.appsettings.json beside the program may set the update addresses.
+            CheckLib.CheckJson.LoadStaticSettings("File.UI", typeof(SettingDefine));
             var mainWindow = new MainWindow();
             desktop.MainWindow = mainWindow;
             mainWindow.HandleArgs(desktop.Args);

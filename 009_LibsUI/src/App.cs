@@ -64,6 +64,12 @@ public class App
 
     public static void StartPipeServer(string pipeName, Action<string[]> handleArgs)
     {
+        // Only the instance that created the mutex serves the pipe; a later one would take the
+        // pipe over from it.
+        if (!_isFirstInstance)
+        {
+            return;
+        }
         _ = Task.Run(async () =>
         {
             while (!_pipeServerCts.Token.IsCancellationRequested)
@@ -111,12 +117,18 @@ public class App
     static Mutex? _mutex = null;
 
     /// <summary>
+    /// False once CanRunNext found the mutex of a running instance.
+    /// </summary>
+    static bool _isFirstInstance = true;
+
+    /// <summary>
     /// Checks if the application is the only instance, handles pipe communication for existing instance.
     /// </summary>
     public static bool CanRunNext(string[] args, string mutexName, string pipeName)
     {
         // Try to create mutex - if it already exists, another instance is running
         _mutex = new Mutex(initiallyOwned: true, name: mutexName, out var createdNew);
+        _isFirstInstance = createdNew;
 
         // A second launch with no arguments, or null arguments, returns true and runs alongside
         // the first.

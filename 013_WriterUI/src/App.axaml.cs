@@ -1,4 +1,3 @@
-using System.Text.Json;
 using Avalonia;
 using Avalonia.Controls.ApplicationLifetimes;
 using Avalonia.Markup.Xaml;
@@ -23,7 +22,8 @@ public partial class WriterApp : Application
     {
         if (ApplicationLifetime is IClassicDesktopStyleApplicationLifetime desktop)
         {
-            LoadUrlSettings();
+            // Writer.UI.appsettings.json beside the program may set the web addresses.
+            CheckJson.LoadStaticSettings("Writer.UI", typeof(ConstDefine), typeof(ConstDefineChecker));
             var mainWindow = new MainWindow();
             desktop.MainWindow = mainWindow;
             mainWindow.Args = desktop.Args;
@@ -35,38 +35,5 @@ public partial class WriterApp : Application
             desktop.Exit += (s, e) => Libs.UI.App.StopPipeServer();
         }
         base.OnFrameworkInitializationCompleted();
-    }
-
-    /// <summary>
-    /// Read once at the start: Writer.UI.appsettings.json beside the program may set the web
-    /// addresses of ConstDefine and ConstDefineChecker, one object for each class, by property
-    /// name. Without the file the built-in addresses stay.
-    /// </summary>
-    public static void LoadUrlSettings()
-    {
-        Dictionary<string, Dictionary<string, string>> settings;
-        try
-        {
-            settings = JsonSerializer.Deserialize<Dictionary<string, Dictionary<string, string>>>(CheckJson.LoadConfigFile(false, "Writer.UI"));
-        }
-        catch (Exception)
-        {
-            return;
-        }
-        foreach (var type in new[] { typeof(ConstDefine), typeof(ConstDefineChecker) })
-        {
-            if (settings?.TryGetValue(type.Name, out var values) != true)
-            {
-                continue;
-            }
-            foreach (var (key, value) in values)
-            {
-                var property = type.GetProperty(key);
-                if (property?.CanWrite == true)
-                {
-                    property.SetValue(null, value);
-                }
-            }
-        }
     }
 }

@@ -29,6 +29,10 @@ public class LibsUITests
         Assert.True(manager.LoadConfig());
         Assert.Equal(new KeyGesture(Key.K, KeyModifiers.Control | KeyModifiers.Shift), manager.GetHotkey("copy")!.KeyGesture);
         Assert.Equal(new KeyGesture(Key.V, KeyModifiers.Control), manager.GetHotkey("paste")!.KeyGesture);
+
+        // A reset is saved: after a reload the default gesture stands.
+        manager.ResetAllToDefault();
+        Assert.True(SpinWait.SpinUntil(() => manager.LoadConfig() && manager.GetHotkey("copy")!.KeyGesture == new KeyGesture(Key.C, KeyModifiers.Control), 5000));
     }
 
     [AvaloniaFact]
@@ -43,6 +47,11 @@ public class LibsUITests
         Assert.Equal(["a b.txt", "-x"], await received.Task.WaitAsync(TimeSpan.FromSeconds(10)));
         // An argument naming a new window runs on its own.
         Assert.True(await Task.Run(() => App.CanRunNext(["--newwindow", "c.txt"], name, name)));
+        // Such an instance serves no pipe (off Windows it would take the pipe over from the first),
+        // so a start that finds no first instance listening runs itself.
+        var pipe = name + "Second";
+        App.StartPipeServer(pipe, args => received.TrySetResult(args));
+        Assert.True(await Task.Run(() => App.CanRunNext(["d.txt"], name, pipe)));
         App.StopPipeServer();
     }
 

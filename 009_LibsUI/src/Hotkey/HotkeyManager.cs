@@ -163,11 +163,18 @@ public class HotkeyManager : IDisposable
     public bool ResetAllToDefault()
     {
         // Copies the default into the user gesture. A hotkey with no default ends up with no
-        // gesture.
+        // gesture. As in UpdateHotkey, a changed hotkey gets a new binding and the configuration
+        // is saved.
         foreach (var hotkey in _hotkeys)
         {
+            var changed = hotkey.KeyGesture != hotkey.KeyGestureDefault;
             hotkey.KeyGesture = hotkey.KeyGestureDefault;
+            if (changed && hotkey.IsEnabled)
+            {
+                ReRegisterHotkey(hotkey);
+            }
         }
+        SaveConfigAsync();
 
         return true;
     }
