@@ -137,17 +137,19 @@ namespace VideoLib
                 decreaseButton?.AddHandler(InputElement.PointerPressedEvent, (sender, e) =>
                 {
                     _isPositonDragging = true;
-                }, Avalonia.Interactivity.RoutingStrategies.Bubble);
+                }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
                 decreaseButton?.AddHandler(InputElement.PointerReleasedEvent, (sender, e) =>
                 {
                     _isPositonDragging = false;
                     if (Model is not null)
                     {
                         // The seek is applied only once, on release, using the position derived
-                        // from PositionPercent.
+                        // from PositionPercent, which the slider moved before the press reached
+                        // this handler.
+                        Model.Position = TimeSpan.FromMilliseconds(Model.Duration.TotalMilliseconds * Model.PositionPercent / 1000);
                         mediaPlayer.Position = Model.Position;
                     }
-                }, Avalonia.Interactivity.RoutingStrategies.Bubble);
+                }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
             }
 
             var increaseButton = children.OfType<Button>().FirstOrDefault(x => x.Name == "PART_IncreaseButton");
@@ -156,15 +158,16 @@ namespace VideoLib
                 increaseButton?.AddHandler(InputElement.PointerPressedEvent, (sender, e) =>
                 {
                     _isPositonDragging = true;
-                }, Avalonia.Interactivity.RoutingStrategies.Bubble);
+                }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
                 increaseButton?.AddHandler(InputElement.PointerReleasedEvent, (sender, e) =>
                 {
                     _isPositonDragging = false;
                     if (Model is not null)
                     {
+                        Model.Position = TimeSpan.FromMilliseconds(Model.Duration.TotalMilliseconds * Model.PositionPercent / 1000);
                         mediaPlayer.Position = Model.Position;
                     }
-                }, Avalonia.Interactivity.RoutingStrategies.Bubble);
+                }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
             }
             return true;
         }
