@@ -35,6 +35,8 @@ public partial class QuickViewWindow : NewWindow
     public QuickViewWindow()
     {
         InitializeComponent();
+        // The hosted viewer may not take the keyboard, so the window does, for Esc and Space.
+        Opened += (s, e) => quickViewControl.Focus();
 
         Closing += (s, e) =>
         {
