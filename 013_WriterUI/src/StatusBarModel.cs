@@ -199,12 +199,16 @@ public class StatusBarModel : ReactiveObject
 
     public void AttachEditorInfo(EditorInfo editorInfo)
     {
+        if (CurrentEditorInfo != null)
+            CurrentEditorInfo.PropertyChanged -= EditorInfo_PropertyChanged;
         CurrentEditorInfo = editorInfo;
         UpdateEditorInfo(editorInfo);
-        // Any property change on the editor rebuilds every field of the bar.
-        editorInfo.PropertyChanged += (sender, e) =>
-        {
-            UpdateEditorInfo(editorInfo);
-        };
+        // Any property change on the current editor rebuilds every field of the bar.
+        editorInfo.PropertyChanged += EditorInfo_PropertyChanged;
+    }
+
+    private void EditorInfo_PropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs e)
+    {
+        UpdateEditorInfo(CurrentEditorInfo);
     }
 }

@@ -88,6 +88,16 @@ public class WriterTests
         editor.Select(0, 5);
         Assert.Equal("Selected 5", bar.Model.SelectionInfo);
         Assert.Equal("LF (Unix)", bar.Model.LineEnding);
+
+        // Given another editor, the bar no longer follows the first one.
+        var other = new EditorPanel();
+        new Window { Content = other }.Show();
+        await other.LoadFileAsync(TempFile("crlf.txt", "one\r\ntwo\r\n"));
+        Dispatcher.UIThread.RunJobs();
+        bar.Model.AttachEditorInfo(other.FindControl<StatusBarControl>("statusBar").Model.CurrentEditorInfo);
+        editor.TextArea.Caret.Offset = 0;
+        Assert.Equal("CRLF (Windows)", bar.Model.LineEnding);
+        Assert.Equal("Selected 0", bar.Model.SelectionInfo);
     }
 
     [Fact]
