@@ -1,5 +1,5 @@
 // Stand-in for the Phosphor icon pack, which is not served here: an icon control with a Kind and a
-// blank picture (an empty geometry), sized by its Width and Height.
+// blank picture (an empty geometry), sized by its Width and Height, 16 x 16 when none is set.
 using Avalonia;
 using Avalonia.Controls.Primitives;
 using Avalonia.Media;
@@ -13,6 +13,12 @@ public class PackIconPhosphorIcons : TemplatedControl
 {
     public static readonly StyledProperty<PackIconPhosphorIconsKind> KindProperty =
         AvaloniaProperty.Register<PackIconPhosphorIcons, PackIconPhosphorIconsKind>(nameof(Kind));
+
+    static PackIconPhosphorIcons()
+    {
+        WidthProperty.OverrideDefaultValue<PackIconPhosphorIcons>(16);
+        HeightProperty.OverrideDefaultValue<PackIconPhosphorIcons>(16);
+    }
 
     public PackIconPhosphorIconsKind Kind
     {
