@@ -1,5 +1,6 @@
 // Stand-in for the Phosphor icon pack, which is not served here: an icon control with a Kind and a
-// blank picture (an empty geometry), sized by its Width and Height, 16 x 16 when none is set.
+// blank picture (an empty geometry) over its Background, sized by its Width and Height, 16 x 16
+// when none is set.
 using Avalonia;
 using Avalonia.Controls.Primitives;
 using Avalonia.Media;
@@ -30,4 +31,12 @@ public class PackIconPhosphorIcons : TemplatedControl
     /// The icon's outline: blank in this stand-in.
     /// </summary>
     public Geometry Data => new StreamGeometry();
+
+    /// <summary>
+    /// Only the Background is drawn, so an icon with one (such as Transparent) takes the pointer.
+    /// </summary>
+    public override void Render(DrawingContext context)
+    {
+        if (Background is { } background) context.FillRectangle(background, new Rect(Bounds.Size));
+    }
 }
