@@ -441,7 +441,8 @@ public partial class FileListIconView : FileListViewBase
 
     public override bool IsHotkeyEnable(KeyGesture keyGesture)
     {
-        return true;
+        // Space is left to the Quick view hotkey, as in the Details view.
+        return keyGesture != new KeyGesture(Key.Space, KeyModifiers.None);
     }
 
     public override void OnHotkey(KeyGesture keyGesture)

@@ -208,6 +208,28 @@ public class FileOperationTests
     }
 
     [AvaloniaFact]
+    public void SpaceInTheIconViewOpensTheImageViewer()
+    {
+        var root = MakeFolder();
+        System.IO.File.WriteAllBytes(Path.Combine(root, "a.png"), Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mNk+M9QDwADhgGAWjR9awAAAABJRU5ErkJggg=="));
+        var (window, explorer, folder) = OpenPane(root);
+        File.Explorer.Main.Init2(window);
+        explorer.Model.FileExplorerSetting.FileViewType = FileViewType.Icons;
+        Assert.True(WaitFor(() => window.GetVisualDescendants().OfType<ThumbnailView>().Any()));
+        var opened = new List<Window>();
+        Window.WindowOpenedEvent.AddClassHandler<Window>((w, e) => opened.Add(w));
+
+        var item = window.GetVisualDescendants().OfType<ThumbnailView>().Single();
+        var point = item.TranslatePoint(new Point(item.Bounds.Width / 2, item.Bounds.Height / 2), window)!.Value;
+        window.MouseDown(point, MouseButton.Left);
+        window.MouseUp(point, MouseButton.Left);
+        window.KeyPressQwerty(PhysicalKey.Space, RawInputModifiers.None);
+        Assert.True(WaitFor(() => opened.OfType<ImageViewer.WindowImageViewer>().Any()));
+        opened.ForEach(w => w.Close());
+        window.Close();
+    }
+
+    [AvaloniaFact]
     public void DropOnTheListOffersCopyMoveShortcutAndCopies()
     {
         var dst = MakeFolder("x.txt");
