@@ -65,7 +65,7 @@ namespace File.Search
 
                     // The enumerator returns itself as its IEnumerable, so it can be walked only
                     // once. foreach disposes it.
-                    foreach (var item in new SearchFileSystemEnumerator(FileSearchModel.SearchPath, this, options))
+                    foreach (var item in new SearchFileSystemEnumerator(FileSearchModel.SearchPath, this, options, cancellationToken))
                     {
                         if (cancellationToken.IsCancellationRequested)
                         {
@@ -95,11 +95,13 @@ namespace File.Search
         private class SearchFileSystemEnumerator : FileSystemEnumerator<FileFolderItem>, IEnumerable<FileFolderItem>
         {
             private readonly FileSearchTaskLocal _searchTask;
+            private readonly CancellationToken _cancellationToken;
 
-            public SearchFileSystemEnumerator(string directory, FileSearchTaskLocal searchTask, EnumerationOptions options)
+            public SearchFileSystemEnumerator(string directory, FileSearchTaskLocal searchTask, EnumerationOptions options, CancellationToken cancellationToken)
                 : base(directory, options)
             {
                 _searchTask = searchTask;
+                _cancellationToken = cancellationToken;
             }
 
             /// <summary>
@@ -119,7 +121,16 @@ namespace File.Search
                 // Counts every entry examined, including rejected ones and folders, from the
                 // worker thread.
                 _searchTask.SearchedFilesCount++;
-                return _searchTask.ShouldIncludeEntry(entry);
+                // A stop lets the next entry out, so the walk ends even while nothing matches.
+                return _cancellationToken.IsCancellationRequested || _searchTask.ShouldIncludeEntry(entry);
+            }
+
+            /// <summary>
+            /// Linked folders are not walked into: a link back up (a/up -> ..) would make the walk endless.
+            /// </summary>
+            protected override bool ShouldRecurseIntoEntry(ref FileSystemEntry entry)
+            {
+                return !entry.Attributes.HasFlag(FileAttributes.ReparsePoint);
             }
 
             public IEnumerator<FileFolderItem> GetEnumerator()

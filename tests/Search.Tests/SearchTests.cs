@@ -123,12 +123,31 @@ public class LocalSearchTests
         using var tree = new SearchTree();
         tree.Add("top.txt");
         tree.Add(Path.Combine("sub", "deep.txt"));
+        // A link back up is listed but not walked into, so each file is found once.
+        Directory.CreateSymbolicLink(Path.Combine(tree.Root, "sub", "up"), "..");
         var model = new FileSearchModel { SearchPath = tree.Root, SearchTextInPath = ".txt", IncludeFolders = false };
 
-        Assert.Equal(["deep.txt", "top.txt"], await Search(model));
+        Assert.Equal(["deep.txt", "top.txt"], await Search(model).WaitAsync(TimeSpan.FromSeconds(30)));
 
         model.SearchInSubfolders = false;
         Assert.Equal(["top.txt"], await Search(model));
+    }
+
+    [AvaloniaFact]
+    public async Task Stop_ends_the_walk_at_the_next_entry_though_nothing_more_matches()
+    {
+        using var tree = new SearchTree();
+        tree.Add("match.txt");
+        for (var i = 0; i < 500; i++)
+        {
+            tree.Add(Path.Combine("more", $"other{i}.txt"));
+        }
+        using var stop = new CancellationTokenSource();
+        var task = new FileSearchTaskLocal(new FileSearchModel { SearchPath = tree.Root, SearchTextInPath = "match" });
+        task.MatchFileEvent += (s, e) => stop.Cancel();
+
+        Assert.Single(await task.SearchAsync(stop.Token));
+        Assert.True(task.SearchedFilesCount < 10, $"{task.SearchedFilesCount} entries looked at after the stop");
     }
 
     [AvaloniaFact]
