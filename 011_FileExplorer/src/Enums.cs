@@ -37,12 +37,14 @@ public enum MenuCommand
 }
 
 /// <summary>
-/// Search results get the relative-path column; a plain folder list is Detail.
+/// A folder's list is the default; the search tab's list (Detail) holds search results, which get
+/// the relative-path column.
 /// </summary>
 public enum FileListViewType
 {
-    Detail,
+    Folder,
     SearchResultView,
+    Detail = SearchResultView,
 }
 
 /// <summary>

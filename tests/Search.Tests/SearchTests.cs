@@ -203,6 +203,9 @@ public class FileSearchControlTests
         Assert.Equal(["keep.txt"], results.Select(r => Path.GetFileName(r.FullPath)));
         Assert.Equal(1, control.Model.TotalResults);
         Assert.Contains(control.GetVisualDescendants().OfType<TextBlock>(), t => t.Text == string.Format(File.Search.Properties.Resource.FileSearch_ResultsFound, 1));
+        // The results' list has the folder column beside the name.
+        var columns = control.GetVisualDescendants().OfType<DataGrid>().Single().Columns;
+        Assert.Equal(File.Explorer.Properties.Resource.Header_ParentFullFileName, columns[1].Header);
         window.Close();
     }
 
