@@ -146,7 +146,7 @@ namespace VideoLib
                         // The seek is applied only once, on release, using the position derived
                         // from PositionPercent, which the slider moved before the press reached
                         // this handler.
-                        Model.Position = TimeSpan.FromMilliseconds(Model.Duration.TotalMilliseconds * Model.PositionPercent / 1000);
+                        Model.Position = PositionOfPercent(Model);
                         mediaPlayer.Position = Model.Position;
                     }
                 }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
@@ -164,7 +164,7 @@ namespace VideoLib
                     _isPositonDragging = false;
                     if (Model is not null)
                     {
-                        Model.Position = TimeSpan.FromMilliseconds(Model.Duration.TotalMilliseconds * Model.PositionPercent / 1000);
+                        Model.Position = PositionOfPercent(Model);
                         mediaPlayer.Position = Model.Position;
                     }
                 }, Avalonia.Interactivity.RoutingStrategies.Bubble, true);
@@ -272,13 +272,18 @@ namespace VideoLib
             {
                 if (_isPositonDragging)
                 {
-                    // The slider runs from 0 to 1000, not 0 to 100. With a 90 s duration, a value
-                    // of 500 gives 90000 * 500 / 1000 = 45000 ms, which is 45 s.
-                    Model.Position = TimeSpan.FromMilliseconds(Model.Duration.TotalMilliseconds * Model.PositionPercent / 1000);
+                    Model.Position = PositionOfPercent(Model);
                 }
             }
         }
         #endregion
+
+        /// <summary>
+        /// The slider runs from 0 to 1000, not 0 to 100. With a 90 s duration, a value of 500
+        /// gives 90000 * 500 / 1000 = 45000 ms, which is 45 s.
+        /// </summary>
+        private static TimeSpan PositionOfPercent(MediaPlayerViewModel model) =>
+            TimeSpan.FromMilliseconds(model.Duration.TotalMilliseconds * model.PositionPercent / 1000);
 
         #region MediaPlayer Event
         private void MediaPlayer_LeftButtonDoubleClick(object? sender, Avalonia.Point e)
