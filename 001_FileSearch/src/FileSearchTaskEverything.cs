@@ -9,6 +9,8 @@ namespace File.Search
     /// </summary>
     public class FileSearchTaskEverything : FileSearchTaskBase
     {
+        private static readonly object EverythingQueryLock = new object();
+
         public FileSearchTaskEverything(FileSearchModel model) : base(model)
         {
         }
@@ -44,6 +46,8 @@ namespace File.Search
                 {
                     // These are static settings shared by all callers, so they are all assigned
                     // right before Query.
+                    lock (EverythingQueryLock)
+                    {
                     EverythingInterop.Search = this.BuildEverythingQuery();
                     EverythingInterop.IsMatchCase = this.FileSearchModel.MatchCase;
                     EverythingInterop.IsMatchWholeWord = this.FileSearchModel.MatchWholeWord;
@@ -104,6 +108,7 @@ namespace File.Search
                     }
 
                     return result;
+                    }
                 }
                 catch (Exception ex)
                 {
