@@ -160,6 +160,7 @@ public class CheckResult
                 Words = s.Words?.Select(w => new SuggestOneWord
                 {
                     Word = w.Word,
+                    Format = w.Format,
                 }).ToArray(),
                 Frequency = s.Frequency,
                 Message = s.Message,
