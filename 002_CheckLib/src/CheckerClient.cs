@@ -51,7 +51,9 @@ public class CheckerClient
             if (CancellationTokenSource != null)
                 CancellationTokenSource.Cancel();
 
-            CancellationTokenSource = new CancellationTokenSource();
+            var cts = new CancellationTokenSource();
+            CancellationTokenSource = cts;
+            var token = cts.Token;
 
             if (!UserClient.Instance.IsLogin())
             {
@@ -66,15 +68,15 @@ public class CheckerClient
             FillCheckRequest(request);
 
             var client = new HttpClient();
-            var response = await client.PostAsJsonAsync(ClientAppConfig.UrlCheck, request, CancellationTokenSource.Token);
+            var response = await client.PostAsJsonAsync(ClientAppConfig.UrlCheck, request, token);
 
             if (!response.IsSuccessStatusCode)
             {
-                var content = await response.Content.ReadAsStringAsync(CancellationTokenSource.Token);
+                var content = await response.Content.ReadAsStringAsync(token);
                 throw new Exception($"请求失败: {response.StatusCode}: {content}");
             }
 
-            var json = await response.Content.ReadAsStringAsync(CancellationTokenSource.Token);
+            var json = await response.Content.ReadAsStringAsync(token);
             if (!string.IsNullOrEmpty(json))
             {
                 var result = CheckJson.Deserialize<CheckResponse<AllCheckResult>>(json);
