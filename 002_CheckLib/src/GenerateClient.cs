@@ -78,6 +78,7 @@ public class GenerateClient
         // below then throws.
         _cancellationTokenSource?.Cancel();
         _cancellationTokenSource = new CancellationTokenSource();
+        CancellationToken cancellationToken = _cancellationTokenSource.Token;
         if (!UserClient.Instance.IsLogin())
         {
             throw new Exception("请先登录！");
@@ -99,21 +100,21 @@ public class GenerateClient
         HttpResponseMessage response;
         try
         {
-            response = httpClient.Send(eventstreamReq, HttpCompletionOption.ResponseHeadersRead, _cancellationTokenSource.Token);
+            response = httpClient.Send(eventstreamReq, HttpCompletionOption.ResponseHeadersRead, cancellationToken);
         }
         catch (PlatformNotSupportedException)//部分平台不支持同步 Send
         {
             // A request message cannot be sent twice, so a fresh one is built for the fallback.
             using var eventstreamReq1 = GenerateClient.CreatePostEventStreamRequest(ClientAppConfig.UrlGenerate ?? "", content);
-            response = SendRequestPreNet6(httpClient, eventstreamReq1, _cancellationTokenSource.Token);
+            response = SendRequestPreNet6(httpClient, eventstreamReq1, cancellationToken);
         }
         if (!response.IsSuccessStatusCode)
         {
-            var errorContent = await response.Content.ReadAsStringAsync(_cancellationTokenSource.Token);
+            var errorContent = await response.Content.ReadAsStringAsync(cancellationToken);
             throw new Exception($"请求失败: {response.StatusCode}: {errorContent}");
         }
 
-        await using var stream = await response.Content.ReadAsStreamAsync(_cancellationTokenSource.Token);
+        await using var stream = await response.Content.ReadAsStreamAsync(cancellationToken);
         using StreamReader sr = new StreamReader(stream);
 
         // Reads at most 10 characters per chunk.
@@ -123,11 +124,11 @@ public class GenerateClient
         while (true)
         {
             // Checked before every read, so Cancel stops the stream between chunks.
-            _cancellationTokenSource.Token.ThrowIfCancellationRequested();
+            cancellationToken.ThrowIfCancellationRequested();
 
             // ReadBlockAsync only returns fewer characters than requested at end of stream. 0
             // means the stream is finished.
-            int bytesRead = await sr.ReadBlockAsync(buffer, _cancellationTokenSource.Token);
+            int bytesRead = await sr.ReadBlockAsync(buffer, cancellationToken);
             charsRead = bytesRead;
             if (charsRead == 0)
             {
