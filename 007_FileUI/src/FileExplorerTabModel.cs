@@ -292,9 +292,8 @@ namespace File.UI
 
         public void OpenPathInExplorer(TabInfo tabInfo)
         {
-            // File.Exists is false for directories, so only tabs whose path is an existing file
-            // open anything.
-            if (tabInfo != null && !string.IsNullOrWhiteSpace(tabInfo.FullPath) && System.IO.File.Exists(tabInfo.FullPath))
+            // Only tabs whose path is an existing file or folder open anything.
+            if (tabInfo != null && !string.IsNullOrWhiteSpace(tabInfo.FullPath) && (System.IO.File.Exists(tabInfo.FullPath) || System.IO.Directory.Exists(tabInfo.FullPath)))
             {
                 // The /select, switch opens the parent folder with this item highlighted.
                 string argument = "/select," + tabInfo.FullPath;
