@@ -102,6 +102,10 @@ public class MainWindowModel : ReactiveObject
         if (Setting.Instance?.ColorMode != ColorMode.System)
         {
             IsDark = Setting.Instance?.ColorMode == ColorMode.Dark;
+            if (Setting.Instance?.ColorMode == ColorMode.Light && Application.Current != null)
+            {
+                Application.Current.RequestedThemeVariant = ThemeVariant.Light;
+            }
         }
     }
 }
