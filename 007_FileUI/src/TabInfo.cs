@@ -25,7 +25,7 @@ namespace File.UI
                 // Header and path are copied at assignment time. A null explorer sets both to
                 // null.
                 this.Header = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem?.Title;
-                this.FullPath = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem.FullPath;
+                this.FullPath = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem?.FullPath;
                 if (_fileExplorer != null)
                 {
                     if (_fileExplorer.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem != null)
@@ -40,7 +40,7 @@ namespace File.UI
                             }
                             else if (e.PropertyName == nameof(FolderRootItem.FullPath))
                             {
-                                this.FullPath = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem.FullPath;
+                                this.FullPath = this.FileExplorer?.Model?.FileItemsViewerModel.FileListViewModel?.FolderRootItem?.FullPath;
                             }
                         };
                     }
