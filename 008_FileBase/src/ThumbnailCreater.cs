@@ -239,9 +239,8 @@ public class ThumbnailCreater
             thumbInfo.ThumbImage.Save(thumbInfo.ThumbImageFileName);
         }
 
-        // Keyed by the normalized FileInfo.FullName. Dictionary.Add throws if that key is present,
-        // and the queue loop logs the exception.
-        ThumbInfoCache.Add(fileInfo.FullName, thumbInfo);
+        // Keyed by the normalized FileInfo.FullName. An existing entry for that key is replaced.
+        ThumbInfoCache[fileInfo.FullName] = thumbInfo;
 
         if (_timer != null)
         {
