@@ -232,7 +232,7 @@ public class HotkeyManager : IDisposable
             return false;
         // The clash check skips the hotkey being edited, so saving it with its own gesture
         // unchanged passes.
-        var keyGestureHotkey = _hotkeys.FirstOrDefault(h => h.Id != hotkeyInfo.Id && h.KeyGesture == hotkeyInfo.KeyGesture);
+        var keyGestureHotkey = _hotkeys.FirstOrDefault(h => h.Id != hotkeyInfo.Id && hotkeyInfo.KeyGesture != null && h.KeyGesture == hotkeyInfo.KeyGesture);
         if (keyGestureHotkey != null)
         {
             // 如果新快捷键已被其他热键使用，则不允许修改
