@@ -92,9 +92,10 @@ public class HotkeyService : IDisposable
         HotkeyHost?.KeyBindings.Add(newKeyBinding);
 
         // 将热键添加到已注册的热键列表中
-        if(_registeredHotkeys.ContainsKey(hotkeyInfo.Id))
+        if(_registeredHotkeys.TryGetValue(hotkeyInfo.Id, out var oldHotkey))
         {
             // 如果已经添加过了，先移除
+            HotkeyHost?.KeyBindings.Remove(oldHotkey.KeyBinding);
             _registeredHotkeys.Remove(hotkeyInfo.Id);
         }
         _registeredHotkeys.Add(hotkeyInfo.Id, (hotkeyInfo, newKeyBinding));
