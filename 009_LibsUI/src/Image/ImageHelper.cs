@@ -57,7 +57,7 @@ namespace Libs.UI.Image
                     using (var context = rtBitmap.CreateDrawingContext())
                     {
                         // 计算缩放比例并缩放画布
-                        context.PushTransform(Matrix.CreateScale(scale, scale));
+                        context.PushTransform(Matrix.CreateTranslation(-bounds.X, -bounds.Y) * Matrix.CreateScale(scale, scale));
                         drawingImage.Drawing.Draw(context);
                     }
 
@@ -125,7 +125,8 @@ namespace Libs.UI.Image
             {
                 bitmap.Save(stream);
                 stream.Seek(0, SeekOrigin.Begin);
-                var ret = new Bitmap(stream);
+                using var source = new Bitmap(stream);
+                var ret = new Bitmap(source);
                 return ret;
             }
         }
