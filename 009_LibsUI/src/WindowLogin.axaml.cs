@@ -25,6 +25,11 @@ namespace Libs.UI
             _timer = new System.Timers.Timer(1000);
             _timer.Elapsed += Timer_Elapsed;
             _timer.AutoReset = true;
+            Closed += (s, e) =>
+            {
+                _timer.Stop();
+                _timer.Dispose();
+            };
 
             // In the designer neither the polling nor the browser is started.
             if (!Avalonia.Controls.Design.IsDesignMode)
