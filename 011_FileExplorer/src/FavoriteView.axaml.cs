@@ -162,7 +162,7 @@ public partial class FavoriteView : UserControl
         if (isDraggingDrop && favoriteItemDragging!=null)
         {
             //从旧的移动
-            if (favoriteItemDragging == itemDest)
+            if (favoriteItemDragging == itemDest || ContainsItem(favoriteItemDragging, itemDest))
             {
                return;
             }
@@ -184,5 +184,14 @@ public partial class FavoriteView : UserControl
             Model?.SaveSetting();
             itemDest.IsExpanded = true;
         }
+    }
+
+    private static bool ContainsItem(FavoriteItem parent, FavoriteItem target)
+    {
+        foreach (var child in parent.Children)
+        {
+            if (child == target || ContainsItem(child, target)) return true;
+        }
+        return false;
     }
 }
