@@ -94,7 +94,8 @@ public class FileAssocItem {
 
         lock (FileAssocLists)
         {
-            FileAssocLists.Add(extension, list);
+            if (!FileAssocLists.TryAdd(extension, list))
+                list = FileAssocLists[extension];
         }
 
         return list;
