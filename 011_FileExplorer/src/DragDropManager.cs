@@ -48,6 +48,17 @@ namespace File.Explorer
             _dropOverlay?.Close();
             _dragOverTimer?.Dispose();
             _dragOverTimer = null;
+            // The control may be loaded again with a new manager, so this one lets go of it.
+            if (Control != null)
+            {
+                Control.PointerMoved -= OnPointerMoved;
+                Control.PointerReleased -= OnPointerReleased;
+                Control.PointerPressed -= OnPointerPressed;
+                DragDrop.RemoveDropHandler(Control, OnDropFile);
+                DragDrop.RemoveDragEnterHandler(Control, OnDragEnter);
+                DragDrop.RemoveDragLeaveHandler(Control, OnDragLeave);
+                DragDrop.RemoveDragOverHandler(Control, OnDragOver);
+            }
         }
 
         /// <summary>

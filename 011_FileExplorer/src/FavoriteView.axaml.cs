@@ -33,6 +33,7 @@ public partial class FavoriteView : UserControl
         Unloaded += (s, e) =>
         {
             DragDropManager?.Dispose();
+            DragDropManager = null;
         };
         // The owner window is only reachable once the view is in a window, so it is set here and
         // also in DataContextChanged, whichever comes last.
@@ -95,8 +96,8 @@ public partial class FavoriteView : UserControl
     private void FavoriteTreeView_Loaded(object? sender, RoutedEventArgs e)
     {
         if (sender is not TreeView grid) return;
-        // Create the drag manager only on the first Loaded, so later loads do not attach drag
-        // handling again.
+        // The drag manager is created when none exists; Unloaded disposes and clears it, so the
+        // next Loaded creates a new one.
         if (DragDropManager == null)
         {
             DragDropManager = new DragDropManager();

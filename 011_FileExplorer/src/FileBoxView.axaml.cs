@@ -32,14 +32,15 @@ namespace File.Explorer
             InitializeComponent();
             this.Unloaded += (s, e) => {
                 this.DragDropManager?.Dispose();
+                this.DragDropManager = null;
             };
             this.Loaded += FileBoxView_Loaded;
         }
 
         private void FileBoxView_Loaded(object? sender, RoutedEventArgs e)
         {
-            // The manager is created only on the first Loaded; later Loaded events keep the
-            // existing one.
+            // The manager is created on Loaded when none exists; Unloaded disposes and clears it,
+            // so the next Loaded creates a new one.
             if (this.DragDropManager == null)
             {
                 this.DragDropManager = new DragDropManager();
