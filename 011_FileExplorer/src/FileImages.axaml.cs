@@ -53,6 +53,11 @@ public partial class FileImages : UserControl
                     // callback.
                     Avalonia.Threading.Dispatcher.UIThread.InvokeAsync(() =>
                     {
+                        if (!ReferenceEquals(FileList, fileList))
+                        {
+                            return;
+                        }
+
                         switch (index)
                         {
                             case 0:
