@@ -267,6 +267,8 @@ namespace File.Explorer
                     Model.FolderRootItem.ChildrenLoaded -= OnChildrenLoaded;
                     Model.FolderRootItem.ChildrenBeginLoad -= OnChildrenBeginLoad;
                     Model.SelectFilterChanged -= OnSelectFilterChanged;
+                    Model.FileExplorerSetting.FileFolderFilter.PropertyChanging -= FileFolderFilter_PropertyChanging;
+                    Model = null;
                 }
             }
             else
@@ -278,6 +280,15 @@ namespace File.Explorer
                     if (Model == fileExplorerViewModel)
                     {
                         return;
+                    }
+                    if (Model is not null)
+                    {
+                        Model.PropertyChanged -= Model_PropertyChanged;
+                        Model.FileExplorerSetting.PropertyChanged -= Model_PropertyChanged;
+                        Model.FolderRootItem.ChildrenLoaded -= OnChildrenLoaded;
+                        Model.FolderRootItem.ChildrenBeginLoad -= OnChildrenBeginLoad;
+                        Model.SelectFilterChanged -= OnSelectFilterChanged;
+                        Model.FileExplorerSetting.FileFolderFilter.PropertyChanging -= FileFolderFilter_PropertyChanging;
                     }
                     Model = fileExplorerViewModel;
 
@@ -311,10 +322,7 @@ namespace File.Explorer
                     Model.PropertyChanged += Model_PropertyChanged;
                     Model.FileExplorerSetting.PropertyChanged += Model_PropertyChanged;
                     // Any filter change sets ReloadNotSetFocus before the reload it causes.
-                    Model.FileExplorerSetting.FileFolderFilter.PropertyChanging += ((s, changingArgs) =>
-                    {
-                        ReloadNotSetFocus = true;
-                    });
+                    Model.FileExplorerSetting.FileFolderFilter.PropertyChanging += FileFolderFilter_PropertyChanging;
 
                     // If the children loaded before this model was attached, the ChildrenLoaded
                     // event has already fired, so the hook is called directly.
@@ -331,6 +339,11 @@ namespace File.Explorer
 
         protected virtual void ModelChanged()
         {
+        }
+
+        private void FileFolderFilter_PropertyChanging(object? sender, PropertyChangingEventArgs changingArgs)
+        {
+            ReloadNotSetFocus = true;
         }
 
         void OnChildrenLoaded(object? sender, EventArgs e)
@@ -385,12 +398,14 @@ namespace File.Explorer
                 if (!string.IsNullOrWhiteSpace(Model.FileExplorerSetting.FullPath) && Directory.Exists(Model.FileExplorerSetting.FullPath))
                 {
                     _fileWatcherChildren.Path = Model.FileExplorerSetting.FullPath;
+                    _fileWatcherChildren.EnableRaisingEvents = true;
 
                     var strPathParent = Path.GetDirectoryName(Model.FileExplorerSetting.FullPath);
                     if (!string.IsNullOrEmpty(strPathParent))
                     {
                         _fileWatcherSelf.Path = strPathParent;
                         _fileWatcherSelf.Filter = Path.GetFileName(Model.FileExplorerSetting.FullPath) ?? "*.*";
+                        _fileWatcherSelf.EnableRaisingEvents = true;
                     }
                 }
             }
