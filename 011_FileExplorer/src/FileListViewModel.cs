@@ -85,7 +85,9 @@ public class FileListViewModel : ReactiveObject
             if (_selectFilter == value)
                 return;
 
+            _selectFilter.PropertyChanged -= SelectFilter_PropertyChanged;
             this.RaiseAndSetIfChanged(ref _selectFilter, value);
+            _selectFilter.PropertyChanged += SelectFilter_PropertyChanged;
             SelectFilterChanged?.Invoke(this, EventArgs.Empty);
         }
     }
@@ -111,7 +113,7 @@ public class FileListViewModel : ReactiveObject
 
         // The PropertyChanged handler is attached to the filter assigned here. SelectFilterChanged
         // has no subscribers yet, so this assignment reaches no listeners.
-        SelectFilter = fileExplorerSetting.SelectFilter;
+        _selectFilter = fileExplorerSetting.SelectFilter;
         SelectFilter.PropertyChanged += SelectFilter_PropertyChanged;
 
         ShowSelectCheckBox = fileExplorerSetting.SelectFilter.ShowSelectCheckBox;
