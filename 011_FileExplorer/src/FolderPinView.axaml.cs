@@ -39,6 +39,7 @@ namespace File.Explorer
             Unloaded += (s, e) =>
             {
                 DragDropManager?.Dispose();
+                DragDropManager = null;
             };
             Loaded += FolderPinView_Loaded;
         }
@@ -46,7 +47,7 @@ namespace File.Explorer
         {
 
             // Loaded can fire more than once, so the manager is created and attached to lstBox
-            // only on the first run.
+            // only when none is currently attached.
             if (DragDropManager == null)
             {
                 DragDropManager = new DragDropManager();
