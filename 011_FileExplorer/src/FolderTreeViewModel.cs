@@ -27,6 +27,7 @@ public class FolderTreeViewModel : ReactiveObject
     public FavoriteViewModel FavoriteViewModel { get; set; }
     public FileBoxViewModel FileBoxViewModel { get; set; }
     private TreeFolderItem? _selectedTreeFolderItem;
+    private CancellationTokenSource? _syncCts;
 
 
     [JsonIgnore]
@@ -248,12 +249,15 @@ public class FolderTreeViewModel : ReactiveObject
             {
                 return;
             }
+            _syncCts?.Cancel();
+            CancellationTokenSource cts = new CancellationTokenSource();
+            _syncCts = cts;
             Task.Run(async () =>
             {
                 try
                 {
-                    // This source is never cancelled here, so a started search runs to the end.
-                    CancellationTokenSource cts = new CancellationTokenSource();
+                    // This source is cancelled when a newer search starts, so only the latest
+                    // search selects.
                     if (!TreeFolderRoot.IsChildrenLoaded)
                     {
                         await TreeFolderRoot.LoadChildrenAsync(cts.Token);
@@ -267,6 +271,9 @@ public class FolderTreeViewModel : ReactiveObject
                             break; // Stop searching once the file is found and expanded
                         }
                     }
+                }
+                catch (OperationCanceledException)
+                {
                 }
                 catch (Exception ex)
                 {
@@ -296,6 +303,14 @@ public class FolderTreeViewModel : ReactiveObject
                 // already selected.
                 Dispatcher.UIThread.InvokeAsync(() =>
                 {
+                    if (token.IsCancellationRequested)
+                    {
+                        return;
+                    }
+                    if (_selectedTreeFolderItem != null)
+                    {
+                        _selectedTreeFolderItem.IsSelected = false;
+                    }
                     _selectedTreeFolderItem = null;
                     SelectedTreeFolderItem = item;
                 });
