@@ -49,7 +49,7 @@ public partial class MyComputerView : UserControl
         // Items are rebuilt on every opening, so clearing first keeps entries from an earlier
         // opening from piling up.
         control.Items.Clear();
-        var diskDrive = FileFolderItem.CreateFromDriveInfo(new(@"c:"));
+        var diskDrive = lstDrives.SelectedItem is DiskDriveItem clickedDrive ? FileFolderItem.CreateFromDriveInfo(new(clickedDrive.FullPath)) : null;
         if (diskDrive is null)
         {
             e.Cancel = true;
