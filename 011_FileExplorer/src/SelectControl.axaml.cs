@@ -26,6 +26,7 @@ public partial class SelectControl : UserControl
     {
         InitializeComponent();
         Loaded += SelectControl_Loaded;
+        SetCurrentValue(SelectFilterProperty, new SelectFilter());
         // The menu is built once here from the SelectFilter value at construction time; assigning
         // SelectFilter later does not rebuild it.
         InitMenu();
