@@ -380,10 +380,10 @@ namespace File.Explorer
 
         private bool AddNewFileMenu(List<FileFolderItem> fileFolderItems, ItemCollection menuItemParent, ShellMenuType shellMenuType)
         {
-            // For MenuForCurrent, "New" is offered only when exactly one FileItem is selected.
+            // For MenuForCurrent, "New" is offered only when exactly one FolderItem is selected.
             // Every other menu type always gets it.
             if (shellMenuType == ShellMenuType.MenuForCurrent) {
-                if (fileFolderItems.Count != 1 || fileFolderItems[0] is not FileItem) {
+                if (fileFolderItems.Count != 1 || fileFolderItems[0] is not FolderItem) {
                     return false;
                 }
             }
