@@ -21,7 +21,8 @@ namespace File.Explorer
             {
                 // An unchanged value neither writes the setting nor refreshes the derived view
                 // fields.
-                if (_fileViewType == value) return;
+                if (_fileViewType == value && _fileViewTypeApplied) return;
+                _fileViewTypeApplied = true;
 
                 this.FileExplorerSetting.FileViewType = value;
                 this.RaiseAndSetIfChanged(ref _fileViewType, value);
@@ -48,6 +49,8 @@ namespace File.Explorer
                 this.RaisePropertyChanged(nameof(this.FileViewTypeKind));
             }
         }
+
+        private bool _fileViewTypeApplied;
 
         [JsonIgnore]
         public bool IsIconViewType { get; set; }
@@ -262,8 +265,7 @@ namespace File.Explorer
         public PackIconPhosphorIconsKind FileViewTypeKind { get; set; } = (PackIconPhosphorIconsKind)4251;
 
         /// <summary>
-        /// If the saved view type equals the default of FileViewType, the setter returns early
-        /// during construction, so these initial values are what the bar shows.
+        /// These initial values show until the view type is first applied during construction.
         /// </summary>
         [JsonIgnore]
         public bool IsDetailsViewType { get; set; } = true;
@@ -294,11 +296,16 @@ namespace File.Explorer
             }
             else if (e.PropertyName == "FullPath")
             {
-                // Figures are computed only for a drive path. Otherwise just the size text is
+                // Figures are computed only for a ready drive path. Otherwise just the size text is
                 // cleared, and the percentage and flags keep their last values.
                 if (!string.IsNullOrEmpty(FileExplorerSetting.FullPath) && FolderUtils.IsDriver(FileExplorerSetting.FullPath))
                 {
                     DriveInfo di = new DriveInfo(FileExplorerSetting.FullPath);
+                    if (!di.IsReady)
+                    {
+                        DeskDriverSpaceString = null;
+                        return;
+                    }
                     // Share used is derived from free space and truncated by the int cast. For
                     // example, 200 GB total with 25 GB free gives (1 - 0.125) * 100 = 87.5, shown
                     // as "87%", which sets the warning flag.
