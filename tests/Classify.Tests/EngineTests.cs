@@ -32,6 +32,9 @@ public class EngineTests
     [InlineData(ConditionType.ContentType, MatchPattern.Regex, "^application/(pdf|zip)$", true)]
     [InlineData(ConditionType.SourcePath, MatchPattern.EndsWith, "Downloads", true)]
     [InlineData(ConditionType.FileName, MatchPattern.Regex, "([", false)]
+    [InlineData(ConditionType.FileSize, MatchPattern.Equal, "2K", true)]
+    [InlineData(ConditionType.FileSize, MatchPattern.Equal, "two KB", false)]
+    [InlineData(ConditionType.ModificationTime, MatchPattern.Between, "spring~summer", false)]
     public void EachConditionTypeMatches(ConditionType type, MatchPattern pattern, string value, bool expected)
     {
         Assert.Equal(expected, Matches(new MatchCondition { Type = type, Pattern = pattern, Value = value }));

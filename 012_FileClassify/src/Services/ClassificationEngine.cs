@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -207,8 +208,8 @@ public class ClassificationEngine
     {
         return type switch
         {
-            ConditionType.FileSize => CompareFileSize(actual, expected) == 0,
-            ConditionType.CreationTime or ConditionType.ModificationTime => CompareDateTime(actual, expected) == 0,
+            ConditionType.FileSize => CanCompareFileSize(actual, expected) && CompareFileSize(actual, expected) == 0,
+            ConditionType.CreationTime or ConditionType.ModificationTime => CanCompareDateTime(actual, expected) && CompareDateTime(actual, expected) == 0,
             _ => string.Compare(actual, expected, StringComparison.OrdinalIgnoreCase) == 0
         };
     }
@@ -227,8 +228,10 @@ public class ClassificationEngine
 
         return type switch
         {
-            ConditionType.FileSize => CompareFileSize(actual, minValue) >= 0 && CompareFileSize(actual, maxValue) <= 0,
+            ConditionType.FileSize => CanCompareFileSize(actual, minValue) && CanCompareFileSize(actual, maxValue) &&
+                CompareFileSize(actual, minValue) >= 0 && CompareFileSize(actual, maxValue) <= 0,
             ConditionType.CreationTime or ConditionType.ModificationTime =>
+                CanCompareDateTime(actual, minValue) && CanCompareDateTime(actual, maxValue) &&
                 CompareDateTime(actual, minValue) >= 0 && CompareDateTime(actual, maxValue) <= 0,
             _ => string.Compare(actual, minValue, StringComparison.OrdinalIgnoreCase) >= 0 &&
                  string.Compare(actual, maxValue, StringComparison.OrdinalIgnoreCase) <= 0
@@ -242,6 +245,11 @@ public class ClassificationEngine
             return actualSize.CompareTo(expectedSize);
         }
         return 0;
+    }
+
+    private bool CanCompareFileSize(string actual, string expected)
+    {
+        return long.TryParse(actual, out _) && TryParseFileSize(expected, out _);
     }
 
     /// <summary>
@@ -265,17 +273,17 @@ public class ClassificationEngine
         if (!match.Success)
             return false;
 
-        if (!double.TryParse(match.Groups[1].Value, out double value))
+        if (!double.TryParse(match.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out double value))
             return false;
 
         string unit = match.Groups[2].Value;
         long multiplier = unit switch
         {
             "B" or "" => 1,
-            "KB" => 1024L,
-            "MB" => 1024L * 1024L,
-            "GB" => 1024L * 1024L * 1024L,
-            "TB" => 1024L * 1024L * 1024L * 1024L,
+            "KB" or "K" => 1024L,
+            "MB" or "M" => 1024L * 1024L,
+            "GB" or "G" => 1024L * 1024L * 1024L,
+            "TB" or "T" => 1024L * 1024L * 1024L * 1024L,
             _ => 1
         };
 
@@ -292,6 +300,11 @@ public class ClassificationEngine
             return actualDate.CompareTo(expectedDate);
         }
         return 0;
+    }
+
+    private bool CanCompareDateTime(string actual, string expected)
+    {
+        return DateTime.TryParse(actual, out _) && DateTime.TryParse(expected, out _);
     }
 
     /// <summary>
