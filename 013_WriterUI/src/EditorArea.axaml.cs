@@ -89,6 +89,7 @@ namespace Writer.UI
             {
                 return true;
             }
+            TabInfo previousSelected = SelectedItem;
             // check if modified, if so, ask user to save
             if (tabInfo.EditorInfo?.IsModified ?? false)
             {
@@ -121,7 +122,11 @@ namespace Writer.UI
             }
             // switch to another tab
             int index = UnPinnedTabs.IndexOf(tabInfo);
-            if (index > 0)
+            if (previousSelected != null && previousSelected != tabInfo && Tabs.Contains(previousSelected))
+            {
+                SelectTab(previousSelected);
+            }
+            else if (index > 0)
             {
                 SelectTab(UnPinnedTabs.ElementAt(index - 1));
             }
