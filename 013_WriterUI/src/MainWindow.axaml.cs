@@ -292,7 +292,7 @@ public partial class MainWindow : NewWindow
             var login = new WindowLogin();
             login.Closed += (s, e) =>
             {
-                Model.IsLogin = true;
+                Model.IsLogin = UserClient.Instance.IsLogin();
             };
             login.ShowDialog(this);
         }
