@@ -31,9 +31,9 @@ namespace Libs.UI
 
             this.GetObservable(ScaleProperty).Subscribe(scale =>
             {
-                // The cast truncates rather than rounds, so a scale of 1.255 shows as 125. Setting
+                // The value is rounded to the nearest whole percent. Setting
                 // the same value again raises no change, which ends the round trip.
-                SetValue(ScaleToShowProperty, (int)(scale * 100));
+                SetValue(ScaleToShowProperty, (int)Math.Round(scale * 100));
                 UpdateRadioButtons(scale);
             });
 
