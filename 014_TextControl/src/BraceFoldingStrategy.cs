@@ -17,9 +17,6 @@ public class BraceFoldingStrategy {
   public void UpdateFoldings(FoldingManager manager, TextDocument document) {
     int firstErrorOffset;
     IEnumerable<NewFolding> newFoldings = CreateNewFoldings(document, out firstErrorOffset);
-    if (firstErrorOffset < 0) {
-      return;
-    }
     manager.UpdateFoldings(newFoldings, firstErrorOffset);
   }
 
