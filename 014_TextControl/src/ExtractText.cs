@@ -88,13 +88,14 @@ public class ExtractText {
                 foreach (var cell in row.Elements<DocumentFormat.OpenXml.Spreadsheet.Cell>()) {
                   string cellValue = "";
                   // A shared-string cell stores an index into the shared string table, so the
-                  // value "3" selects the fourth item; other cells use their raw inner text.
+                  // value "3" selects the fourth item; other cells use their cached value, or their
+                  // inner text when they have none.
                   if (cell.DataType != null && cell.DataType == DocumentFormat.OpenXml.Spreadsheet.CellValues.SharedString) {
                     int index = int.Parse(cell.InnerText);
                     cellValue = sharedStringPart.SharedStringTable.Elements().ElementAt(index).InnerText;
                   }
                   else {
-                    cellValue = cell.InnerText;
+                    cellValue = cell.CellValue?.Text ?? cell.InnerText;
                   }
                   text.Append(cellValue).Append("\t");
                 }
