@@ -57,8 +57,8 @@ public class ScrollPreview : TextEditor {
     if (!_isDragging) {
       // Skipped while dragging so the minimap does not move under the pointer. Without a main
       // editor, both offsets fall back to 1 / _scale, which is 5.
-      ScrollToVerticalOffset(_mainEditor?.VerticalOffset ?? (1 / _scale));
-      ScrollToHorizontalOffset(_mainEditor?.HorizontalOffset ?? (1 / _scale));
+      ScrollToVerticalOffset((_mainEditor?.VerticalOffset * _scale) ?? (1 / _scale));
+      ScrollToHorizontalOffset((_mainEditor?.HorizontalOffset * _scale) ?? (1 / _scale));
     }
   }
 
