@@ -202,7 +202,7 @@ namespace TextControl
             {
                 if (Application.Current?.PlatformSettings != null)
                 {
-                    Application.Current.ActualThemeVariantChanged += (sender, e) => UpdateTheme();
+                    Application.Current.ActualThemeVariantChanged += Application_ActualThemeVariantChanged;
                 }
             }
             #endregion
@@ -323,8 +323,17 @@ namespace TextControl
             return true;
         }
 
+        private void Application_ActualThemeVariantChanged(object sender, EventArgs e)
+        {
+            UpdateTheme();
+        }
+
         private void TextBox_Unloaded(object sender, RoutedEventArgs e)
         {
+            if (Application.Current != null)
+            {
+                Application.Current.ActualThemeVariantChanged -= Application_ActualThemeVariantChanged;
+            }
             if (textEditor != null)
             {
                 textEditor.Clear();
@@ -869,9 +878,11 @@ namespace TextControl
 
             Dispatcher.UIThread.Invoke(() =>
             {
-                // Setting TextEncoding raises the EditorInfo handler, which reloads FullFileName
-                // whenever it is non-empty. FullFileName is assigned only further down this block.
+                // The EditorInfo handler is detached while TextEncoding is set, so it does not
+                // reload FullFileName. FullFileName is assigned only further down this block.
+                EditorInfo.PropertyChanged -= EditorInfo_PropertyChanged;
                 EditorInfo.TextEncoding = encoding;
+                EditorInfo.PropertyChanged += EditorInfo_PropertyChanged;
                 textEditor.Encoding = encoding;
                 // Assigning Document can raise TextChanged, which sets IsModified. Both modified
                 // flags must be reset after this line, not before it.
@@ -1242,11 +1253,11 @@ namespace TextControl
             
             if (line < textEditor.Document.LineCount)
             {
-                end += Environment.NewLine.Length;
+                end += docLine.DelimiterLength;
             }
             else if (line > 1)
             {
-                start -= Environment.NewLine.Length;
+                start -= docLine.PreviousLine.DelimiterLength;
             }
             
             textEditor.Document.Remove(start, end - start);

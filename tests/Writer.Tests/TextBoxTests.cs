@@ -1,7 +1,9 @@
 using System.Text;
 using Avalonia.Controls;
 using Avalonia.Headless.XUnit;
+using Avalonia.Input;
 using Avalonia.Threading;
+using Avalonia.VisualTree;
 using AvaloniaEdit;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Wordprocessing;
@@ -60,6 +62,40 @@ public class TextBoxTests
         Assert.True(box.EditorInfo.IsModified);
         Assert.True(await box.Save());
         Assert.Equal("one\ntwo\nthree", System.IO.File.ReadAllText(path));
+    }
+
+    [AvaloniaFact]
+    public async Task LoadingASecondFileInAnotherEncodingKeepsThatFile()
+    {
+        var first = TempFile("first.txt", Encoding.UTF8.GetBytes("first"));
+        var second = TempFile("second.txt", Encoding.Unicode.GetPreamble().Concat(Encoding.Unicode.GetBytes("second")).ToArray());
+        var box = await Load(first);
+        await box.LoadFileAsync(second);
+        for (int i = 0; i < 20; i++)
+        {
+            await Task.Delay(25);
+            Dispatcher.UIThread.RunJobs();
+        }
+
+        Assert.Equal(second, box.FullFileName);
+        Assert.Equal("second", box.GetTextForCheck());
+    }
+
+    [AvaloniaFact]
+    public async Task DeleteLineRemovesTheLineWithOneWholeBreak()
+    {
+        var box = await Load(TempFile("lines.txt", Encoding.UTF8.GetBytes("one\r\ntwo\r\nthree")));
+        var editor = box.GetVisualDescendants().OfType<TextEditor>().First();
+        void DeleteLineAt(int line)
+        {
+            editor.TextArea.Caret.Line = line;
+            editor.RaiseEvent(new KeyEventArgs { RoutedEvent = InputElement.KeyDownEvent, Key = Key.K, KeyModifiers = KeyModifiers.Control | KeyModifiers.Shift });
+        }
+
+        DeleteLineAt(2);
+        Assert.Equal("one\r\nthree", editor.Text);
+        DeleteLineAt(2);
+        Assert.Equal("one", editor.Text);
     }
 
     [AvaloniaFact]
