@@ -152,6 +152,7 @@ namespace QuickViewer.WebView
                 {
                     _webview.CoreWebView2?.Stop();
                 }
+                _webview.Dispose();
                 // Later calls through the null-conditional operators then do nothing.
                 _webview = null;
             }

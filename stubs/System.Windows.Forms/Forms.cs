@@ -5,11 +5,15 @@ using System.Drawing;
 
 namespace System.Windows.Forms
 {
-    public class Control
+    public class Control : IDisposable
     {
         public IntPtr Handle => IntPtr.Zero;
 
         public Color BackColor { get; set; }
+
+        public void Dispose()
+        {
+        }
     }
 }
 
