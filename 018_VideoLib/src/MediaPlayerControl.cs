@@ -337,6 +337,13 @@ public class MediaPlayerControl : NativeControlHost
         }
         _elementHost = null;
 
+        if (_timer != null)
+        {
+            _timer.Stop();
+            _timer.Dispose();
+            _timer = null;
+        }
+
         base.DestroyNativeControlCore(control);
     }
 
