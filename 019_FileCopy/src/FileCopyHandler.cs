@@ -156,8 +156,10 @@ namespace File.Copy
                 }
             }
             var conflictOperation =
-                _fileCopyEntry.ConflictOperation
-                ?? _fileCopyTask.Option.ConflictOperationForAll;
+                _fileCopyEntry.ConflictOperation == null
+                || _fileCopyEntry.ConflictOperation == ConflictOperationType.Customize
+                    ? _fileCopyTask.Option.ConflictOperationForAll
+                    : _fileCopyEntry.ConflictOperation;
             if (conflictOperation == null)
             {
                 _fileCopyEntry.Status = FileCopyStatus.WaitUserAction;

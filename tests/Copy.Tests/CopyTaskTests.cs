@@ -178,6 +178,26 @@ public class CopyTaskTests
     }
 
     [AvaloniaFact]
+    public void AnEntryLeftAtCustomizeTakesTheLaterChoiceForAll()
+    {
+        var root = NewFolder();
+        var source = Write(Path.Combine(root, "a.txt"), "new");
+        var target = Path.Combine(root, "out");
+        Write(Path.Combine(target, "a.txt"), "old");
+        var option = new FileCopyOption { Source = [source], Target = target, ConflictOperationForAll = ConflictOperationType.Customize };
+        var task = new FileCopyTask();
+        _ = task.BeginCopy(option);
+        WaitFor(() => task.WaitUserActionFiles.Count == 1);
+
+        task.WaitUserActionFiles.Single().ConflictOperation = ConflictOperationType.Customize;
+        option.ConflictOperationForAll = ConflictOperationType.SkipAll;
+        task.UpdateConflictAll();
+
+        WaitFor(() => task.IsStoped);
+        Assert.Equal("old", System.IO.File.ReadAllText(Path.Combine(target, "a.txt")));
+    }
+
+    [AvaloniaFact]
     public void PauseHoldsTheCopyAndResumeFinishesIt()
     {
         var root = NewFolder();
