@@ -60,7 +60,7 @@ public class BatchRenameViewModel : ReactiveObject
 
   public void AddOperation()
   {
-    Operations.Add(new BatchRenameOperationItem { BatchRenameViewModel = this });
+    Operations.Add(new BatchRenameOperationItem { BatchRenameViewModel = this, ApplyToExtension = _applyToExtension });
     UpdateMoveEnable();
   }
 
