@@ -19,7 +19,8 @@ public class App : Application
             // before the desktop lifetime shows it.
             var wmImageViewer=new WindowImageViewer();
 
-            wmImageViewer.ShowImage(@"D:\temp2\2_harvesttime.jpg");
+            if (desktop.Args is { Length: > 0 } args)
+                wmImageViewer.ShowImage(args[0]);
 
             desktop.MainWindow = wmImageViewer;
         }
