@@ -138,7 +138,12 @@ namespace ImageViewer
 
             // For example, available (infinity, 300) with a 200x100 source gives factor 3 on both
             // axes, so the size is 600x300.
-            if (isXInfinite)
+            if (isXInfinite && isYInfinite)
+            {
+                scaleX = 1.0;
+                scaleY = 1.0;
+            }
+            else if (isXInfinite)
             {
                 scaleX = scaleY;
             }
