@@ -430,7 +430,7 @@ namespace ImageViewer
 
         /// <summary>
         /// Applies an absolute scale and, when a point is given, shifts the translation so that the
-        /// content point with those coordinates stays on screen where it was.
+        /// content under that screen point stays on screen where it was.
         /// </summary>
         public void ZoomTo(Point? point, double zoomValue, bool enableAnimations)
         {
@@ -476,14 +476,14 @@ namespace ImageViewer
             }
             if (point != null)
             {
-                // Screen position of the point under the old scale and offset.
-                var x = (point?.X).GetValueOrDefault() * _scaleTransform.ScaleX + _translateTransform.X;
-                var y = (point?.Y).GetValueOrDefault() * _scaleTransform.ScaleY + _translateTransform.Y;
+                // Content position under the screen point with the old scale and offset.
+                var x = ((point?.X).GetValueOrDefault() - _translateTransform.X) / _scaleTransform.ScaleX;
+                var y = ((point?.Y).GetValueOrDefault() - _translateTransform.Y) / _scaleTransform.ScaleY;
                 // Example: point 100, old scale 1 and offset 0 give x = 100; at a new scale of 2
                 // the offset becomes 100 − 200 = −100, so 100 × 2 − 100 keeps the point at 100.
                 // Scales between 0.8 and 1.2 snap the offset to 0, recentring the picture.
-                var newX = Math.Abs(zoomValue - 1) > .2 ? x - (point?.X).GetValueOrDefault() * zoomValue : 0f;
-                var newY = Math.Abs(zoomValue - 1) > .2 ? y - (point?.Y).GetValueOrDefault() * zoomValue : 0f;
+                var newX = Math.Abs(zoomValue - 1) > .2 ? (point?.X).GetValueOrDefault() - x * zoomValue : 0f;
+                var newY = Math.Abs(zoomValue - 1) > .2 ? (point?.Y).GetValueOrDefault() - y * zoomValue : 0f;
                 _translateTransform.X = newX;
                 _translateTransform.Y = newY;
             }
