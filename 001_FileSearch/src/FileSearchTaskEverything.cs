@@ -45,69 +45,69 @@ namespace File.Search
                 try
                 {
                     // These are static settings shared by all callers, so they are all assigned
-                    // right before Query.
+                    // right before Query, under one lock with it and the reading of the results.
                     lock (EverythingQueryLock)
                     {
-                    EverythingInterop.Search = this.BuildEverythingQuery();
-                    EverythingInterop.IsMatchCase = this.FileSearchModel.MatchCase;
-                    EverythingInterop.IsMatchWholeWord = this.FileSearchModel.MatchWholeWord;
-                    EverythingInterop.UseRegex = this.FileSearchModel.UseRegex;
+                        EverythingInterop.Search = this.BuildEverythingQuery();
+                        EverythingInterop.IsMatchCase = this.FileSearchModel.MatchCase;
+                        EverythingInterop.IsMatchWholeWord = this.FileSearchModel.MatchWholeWord;
+                        EverythingInterop.UseRegex = this.FileSearchModel.UseRegex;
 
-                    // A failed query throws; the outer catch logs it and rethrows it to the
-                    // caller.
-                    if (!EverythingInterop.Query(true))
-                    {
-                        throw new Exception("Everything 搜索失败");
-                    }
-
-                    uint count = EverythingInterop.GetNumFileResults();
-                    List<FileFolderItem> result = new List<FileFolderItem>();
-
-                    // Cancellation stops the loop and returns the matches gathered so far, without
-                    // throwing.
-                    for (uint i = 0; i < count && !cancellationToken.IsCancellationRequested; i++)
-                    {
-                        try
+                        // A failed query throws; the outer catch logs it and rethrows it to the
+                        // caller.
+                        if (!EverythingInterop.Query(true))
                         {
-                            string fullPath = EverythingInterop.GetResultFullPathName(i);
-                            // Indexed entries that are no longer on disk are skipped. Files are
-                            // tested first, so a path that exists as a file is never added as a
-                            // folder.
-                            if (System.IO.File.Exists(fullPath) || Directory.Exists(fullPath))
+                            throw new Exception("Everything 搜索失败");
+                        }
+
+                        uint count = EverythingInterop.GetNumFileResults();
+                        List<FileFolderItem> result = new List<FileFolderItem>();
+
+                        // Cancellation stops the loop and returns the matches gathered so far, without
+                        // throwing.
+                        for (uint i = 0; i < count && !cancellationToken.IsCancellationRequested; i++)
+                        {
+                            try
                             {
-                                FileFolderItem? item = null;
-                                if (System.IO.File.Exists(fullPath))
+                                string fullPath = EverythingInterop.GetResultFullPathName(i);
+                                // Indexed entries that are no longer on disk are skipped. Files are
+                                // tested first, so a path that exists as a file is never added as a
+                                // folder.
+                                if (System.IO.File.Exists(fullPath) || Directory.Exists(fullPath))
                                 {
-                                    if (this.FileSearchModel.IncludeFiles)
+                                    FileFolderItem? item = null;
+                                    if (System.IO.File.Exists(fullPath))
                                     {
-                                        item = new FileItem(new FileInfo(fullPath));
+                                        if (this.FileSearchModel.IncludeFiles)
+                                        {
+                                            item = new FileItem(new FileInfo(fullPath));
+                                        }
                                     }
-                                }
-                                else if (Directory.Exists(fullPath))
-                                {
-                                    if (this.FileSearchModel.IncludeFolders)
+                                    else if (Directory.Exists(fullPath))
                                     {
-                                        item = new FolderItem(fullPath);
+                                        if (this.FileSearchModel.IncludeFolders)
+                                        {
+                                            item = new FolderItem(fullPath);
+                                        }
                                     }
-                                }
-                                if (item != null)
-                                {
-                                    // Raised on the worker thread, before the item is added to the
-                                    // list.
-                                    MatchFileEvent?.Invoke(this, new SearchResultEventArgs(item));
-                                    result.Add(item);
+                                    if (item != null)
+                                    {
+                                        // Raised on the worker thread, before the item is added to the
+                                        // list.
+                                        MatchFileEvent?.Invoke(this, new SearchResultEventArgs(item));
+                                        result.Add(item);
+                                    }
                                 }
                             }
+                            catch (Exception ex)
+                            {
+                                // A failure on one result is logged and skipped, so the rest are still
+                                // read.
+                                Logger.Error(ex);
+                            }
                         }
-                        catch (Exception ex)
-                        {
-                            // A failure on one result is logged and skipped, so the rest are still
-                            // read.
-                            Logger.Error(ex);
-                        }
-                    }
 
-                    return result;
+                        return result;
                     }
                 }
                 catch (Exception ex)
