@@ -15,10 +15,10 @@ namespace File.Explorer;
 public static class Clipboard
 {
     /// <summary>
-    /// 判断剪切板是否为空
+    /// 判断剪切板是否有内容
     /// </summary>
     /// <returns></returns>
-    public static bool IsEmpty()
+    public static bool HasContent()
     {
         // Returns true when at least one format this class can read is present, and false when
         // none is.

@@ -581,11 +581,11 @@ namespace File.Explorer
                 Clipboard.FilesToClipboard(fullPaths, false);
             };
 
-            var isClipboardEmpty = Clipboard.IsEmpty();
+            var canPaste = Clipboard.HasContent();
             if (fileFolderItems.Count == 1 && fileFolderItems[0].PathType == PathType.LocalFile) {
-                isClipboardEmpty = false; // local file does not use clipboard, fixed paste does not work
+                canPaste = false; // local file does not use clipboard, fixed paste does not work
             }
-            var btnPaste = CreateButton(Resource.Paste + FileHotkey.Instance.GetHotKeyString("HOT_ID_FILE_PASTE", "\t\t"), PackIconPhosphorIconsKind.Clipboard, panel, null, isClipboardEmpty);
+            var btnPaste = CreateButton(Resource.Paste + FileHotkey.Instance.GetHotKeyString("HOT_ID_FILE_PASTE", "\t\t"), PackIconPhosphorIconsKind.Clipboard, panel, null, canPaste);
             btnPaste.Click += (sender, args) => {
                 CloseContextMenu(sender);
                 // Paste targets the first selected folder, or the folder that holds the first
