@@ -208,8 +208,8 @@ public class ClassificationEngine
     {
         return type switch
         {
-            ConditionType.FileSize => CanCompareFileSize(actual, expected) && CompareFileSize(actual, expected) == 0,
-            ConditionType.CreationTime or ConditionType.ModificationTime => CanCompareDateTime(actual, expected) && CompareDateTime(actual, expected) == 0,
+            ConditionType.FileSize => CompareFileSize(actual, expected) == 0,
+            ConditionType.CreationTime or ConditionType.ModificationTime => CompareDateTime(actual, expected) == 0,
             _ => string.Compare(actual, expected, StringComparison.OrdinalIgnoreCase) == 0
         };
     }
@@ -228,28 +228,24 @@ public class ClassificationEngine
 
         return type switch
         {
-            ConditionType.FileSize => CanCompareFileSize(actual, minValue) && CanCompareFileSize(actual, maxValue) &&
-                CompareFileSize(actual, minValue) >= 0 && CompareFileSize(actual, maxValue) <= 0,
+            ConditionType.FileSize => CompareFileSize(actual, minValue) >= 0 && CompareFileSize(actual, maxValue) <= 0,
             ConditionType.CreationTime or ConditionType.ModificationTime =>
-                CanCompareDateTime(actual, minValue) && CanCompareDateTime(actual, maxValue) &&
                 CompareDateTime(actual, minValue) >= 0 && CompareDateTime(actual, maxValue) <= 0,
             _ => string.Compare(actual, minValue, StringComparison.OrdinalIgnoreCase) >= 0 &&
                  string.Compare(actual, maxValue, StringComparison.OrdinalIgnoreCase) <= 0
         };
     }
 
-    private int CompareFileSize(string actual, string expected)
+    /// <summary>
+    /// Null when either side does not parse, so every comparison with it is false.
+    /// </summary>
+    private int? CompareFileSize(string actual, string expected)
     {
         if (long.TryParse(actual, out long actualSize) && TryParseFileSize(expected, out long expectedSize))
         {
             return actualSize.CompareTo(expectedSize);
         }
-        return 0;
-    }
-
-    private bool CanCompareFileSize(string actual, string expected)
-    {
-        return long.TryParse(actual, out _) && TryParseFileSize(expected, out _);
+        return null;
     }
 
     /// <summary>
@@ -292,19 +288,14 @@ public class ClassificationEngine
         return true;
     }
 
-    private int CompareDateTime(string actual, string expected)
+    private int? CompareDateTime(string actual, string expected)
     {
         if (DateTime.TryParse(actual, out DateTime actualDate) &&
             DateTime.TryParse(expected, out DateTime expectedDate))
         {
             return actualDate.CompareTo(expectedDate);
         }
-        return 0;
-    }
-
-    private bool CanCompareDateTime(string actual, string expected)
-    {
-        return DateTime.TryParse(actual, out _) && DateTime.TryParse(expected, out _);
+        return null;
     }
 
     /// <summary>
