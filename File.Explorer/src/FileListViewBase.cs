@@ -262,12 +262,7 @@ namespace File.Explorer
             {
                 if (Model is not null)
                 {
-                    Model.PropertyChanged -= Model_PropertyChanged;
-                    Model.FileExplorerSetting.PropertyChanged -= Model_PropertyChanged;
-                    Model.FolderRootItem.ChildrenLoaded -= OnChildrenLoaded;
-                    Model.FolderRootItem.ChildrenBeginLoad -= OnChildrenBeginLoad;
-                    Model.SelectFilterChanged -= OnSelectFilterChanged;
-                    Model.FileExplorerSetting.FileFolderFilter.PropertyChanging -= FileFolderFilter_PropertyChanging;
+                    UnhookModel(Model);
                     Model = null;
                 }
             }
@@ -283,12 +278,7 @@ namespace File.Explorer
                     }
                     if (Model is not null)
                     {
-                        Model.PropertyChanged -= Model_PropertyChanged;
-                        Model.FileExplorerSetting.PropertyChanged -= Model_PropertyChanged;
-                        Model.FolderRootItem.ChildrenLoaded -= OnChildrenLoaded;
-                        Model.FolderRootItem.ChildrenBeginLoad -= OnChildrenBeginLoad;
-                        Model.SelectFilterChanged -= OnSelectFilterChanged;
-                        Model.FileExplorerSetting.FileFolderFilter.PropertyChanging -= FileFolderFilter_PropertyChanging;
+                        UnhookModel(Model);
                     }
                     Model = fileExplorerViewModel;
 
@@ -339,6 +329,19 @@ namespace File.Explorer
 
         protected virtual void ModelChanged()
         {
+        }
+
+        /// <summary>
+        /// Takes off every handler that the DataContext change hooked onto the model.
+        /// </summary>
+        private void UnhookModel(FileListViewModel model)
+        {
+            model.PropertyChanged -= Model_PropertyChanged;
+            model.FileExplorerSetting.PropertyChanged -= Model_PropertyChanged;
+            model.FolderRootItem.ChildrenLoaded -= OnChildrenLoaded;
+            model.FolderRootItem.ChildrenBeginLoad -= OnChildrenBeginLoad;
+            model.SelectFilterChanged -= OnSelectFilterChanged;
+            model.FileExplorerSetting.FileFolderFilter.PropertyChanging -= FileFolderFilter_PropertyChanging;
         }
 
         private void FileFolderFilter_PropertyChanging(object? sender, PropertyChangingEventArgs changingArgs)
