@@ -20,8 +20,8 @@ public class CheckApiCall
         }
         catch (Exception ex)
         {
-            response.Error = CheckErrorMessage.Exception;
-            response.Error.Message = ex.Message;
+            // A new error per response, so the shared Exception entry keeps its empty message.
+            response.Error = new CheckError(CheckErrorMessage.Exception.ErrorCode, ex.Message);
             Logger?.Error(ex);
         }
 

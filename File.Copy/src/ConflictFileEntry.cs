@@ -246,13 +246,13 @@ public class ConflictFileEntry : ReactiveObject
                 NewTargetName = string.Empty;
                 if (sourceIsNewer)
                 {
-                    _isTargetChecked = true;
-                    _isSourceChecked = false;
+                    _isTargetChecked = false;
+                    _isSourceChecked = true;
                 }
                 else
                 {
-                    _isTargetChecked = false;
-                    _isSourceChecked = true;
+                    _isTargetChecked = true;
+                    _isSourceChecked = false;
                 }
 
                 break;
@@ -316,13 +316,13 @@ public class ConflictFileEntry : ReactiveObject
             case ConflictOperationType.RenameOlder:
                 if (sourceIsNewer)
                 {
-                    NewSourceName = newName;
-                    NewTargetName = string.Empty;
+                    NewSourceName = string.Empty;
+                    NewTargetName = newName;
                 }
                 else
                 {
-                    NewSourceName = string.Empty;
-                    NewTargetName = newName;
+                    NewSourceName = newName;
+                    NewTargetName = string.Empty;
                 }
 
                 _isTargetChecked = true;
@@ -331,13 +331,13 @@ public class ConflictFileEntry : ReactiveObject
             case ConflictOperationType.RenameNewer:
                 if (sourceIsNewer)
                 {
-                    NewSourceName = string.Empty;
-                    NewTargetName = newName;
+                    NewSourceName = newName;
+                    NewTargetName = string.Empty;
                 }
                 else
                 {
-                    NewSourceName = newName;
-                    NewTargetName = string.Empty;
+                    NewSourceName = string.Empty;
+                    NewTargetName = newName;
                 }
 
                 _isTargetChecked = true;

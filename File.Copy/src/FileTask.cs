@@ -183,36 +183,43 @@ public class FileCopyTask
 
         await Task.Run(() =>
         {
-            foreach (var selected in Option.Source)
+            try
             {
-                // For example, "C:\data\a" with target "D:\out" gives "D:\out\a".
-                var selectedTarget = Path.Combine(Option.Target, Path.GetFileName(selected));
-                // A missing selection becomes an Error entry, counted in FileCountWithError but
-                // never queued.
-                if (!Directory.Exists(selected) && !System.IO.File.Exists(selected))
+                foreach (var selected in Option.Source)
                 {
-                    var fileCopyEntry = new FileCopyEntry()
+                    // For example, "C:\data\a" with target "D:\out" gives "D:\out\a".
+                    var selectedTarget = Path.Combine(Option.Target, Path.GetFileName(selected));
+                    // A missing selection becomes an Error entry, counted in FileCountWithError but
+                    // never queued.
+                    if (!Directory.Exists(selected) && !System.IO.File.Exists(selected))
                     {
-                        Id = RootEntry.Children.Count,
-                        Source = selected,
-                        Target = selectedTarget,
-                        ErrorMessage = string.Format(Resource.NotExists, selected),
-                        Status = FileCopyStatus.Error
-                    };
-                    AddFileCopyEntry(RootEntry, fileCopyEntry);
-                    continue;
+                        var fileCopyEntry = new FileCopyEntry()
+                        {
+                            Id = RootEntry.Children.Count,
+                            Source = selected,
+                            Target = selectedTarget,
+                            ErrorMessage = string.Format(Resource.NotExists, selected),
+                            Status = FileCopyStatus.Error
+                        };
+                        AddFileCopyEntry(RootEntry, fileCopyEntry);
+                        continue;
+                    }
+
+                    if (selected.IsFolder())
+                        BuildFolder(selected, selectedTarget);
+                    else
+                        AddFile(selected, selectedTarget, RootEntry);
                 }
 
-                if (selected.IsFolder())
-                    BuildFolder(selected, selectedTarget);
-                else
-                    AddFile(selected, selectedTarget, RootEntry);
+                BuildPathDone?.Invoke(this, EventArgs.Empty);
             }
-
-            BuildPathDone?.Invoke(this, EventArgs.Empty);
-            // BuildPathDone fires while _building is still true, so workers cannot finish before
-            // listeners have run.
-            _building = false;
+            finally
+            {
+                // BuildPathDone fires while _building is still true, so workers cannot finish
+                // before listeners have run. A failure while building ends it too, so the workers
+                // can stop.
+                _building = false;
+            }
         });
     }
 
@@ -524,8 +531,9 @@ public class FileCopyTask
             return;
         }
 
-        // Only sources that are folders are removed here, recursively.
-        if (Option.Operation == Operation.Delete || Option.Operation == Operation.Move)
+        // Only sources that are folders are removed here, recursively, and not after a stop, which
+        // leaves files that were never processed.
+        if ((Option.Operation == Operation.Delete || Option.Operation == Operation.Move) && !IsUserStop)
             foreach (var path in Option.Source)
                 if (Directory.Exists(path))
                 {

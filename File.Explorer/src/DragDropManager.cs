@@ -36,6 +36,10 @@ namespace File.Explorer
         public CanDrag CanDrag { get; set; }
         public BeforeDrop BeforeDrop { get; set; }
         public GetDropFullPath GetDropFullPath { get; set; }
+        /// <summary>
+        /// Called when a drag out of the control has ended, wherever it was dropped.
+        /// </summary>
+        public Action? DragEnded { get; set; }
 
         private Point? _pointPressed = null;
 
@@ -206,6 +210,7 @@ namespace File.Explorer
 
             timer.Dispose();
             _dropOverlay?.Hide();
+            DragEnded?.Invoke();
 
             _pointPressed = null;
         }

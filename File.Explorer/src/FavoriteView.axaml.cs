@@ -121,6 +121,9 @@ public partial class FavoriteView : UserControl
                 favoriteItemDragging = (e.Source as Control)?.DataContext as FavoriteItem;
                 return true;
             };
+            // Forgotten when the drag ends, also after a drop in another program, so a later drop
+            // from outside adds its files instead of moving that entry.
+            DragDropManager.DragEnded = () => favoriteItemDragging = null;
             DragDropManager.BeforeDrop = (s,e) =>
             {
                 //拖拽排序

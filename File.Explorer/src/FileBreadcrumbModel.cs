@@ -85,8 +85,9 @@ namespace File.Explorer
             for (int i = 0; i < pathParts.Length; i++)
             {
                 // Each item's FullPath joins the segments up to and including it, so "a\b\c" gives
-                // a, a\b and a\b\c, and a click opens that ancestor.
-                Breadcrumbs.Add(new BreadcrumbItem { Name = GetRealName(pathParts[i]), FullPath = FolderShell.CleanPath(Path.Combine(pathParts.Take(i + 1).ToArray())) });
+                // a, a\b and a\b\c, and a click opens that ancestor. A drive segment such as "C:"
+                // gets its separator first, or "C:" and "Users" would join to the relative "C:Users".
+                Breadcrumbs.Add(new BreadcrumbItem { Name = GetRealName(pathParts[i]), FullPath = FolderShell.CleanPath(Path.Combine([FolderShell.CleanPath(pathParts[0])!, .. pathParts.Skip(1).Take(i)])) });
             }
         }
 

@@ -506,6 +506,21 @@ namespace File.Explorer
             }
         }
 
+        /// <summary>
+        /// A malformed pattern, such as "[", matches no name instead of throwing.
+        /// </summary>
+        private static bool IsNameMatch(string name, string pattern)
+        {
+            try
+            {
+                return Regex.IsMatch(name, pattern, RegexOptions.IgnoreCase);
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+        }
+
         protected void SelectItemByCheckbox()
         {
             // The base SelectedItems is null, so without a subclass override the filter selection
@@ -516,7 +531,7 @@ namespace File.Explorer
             }
 
             // A name pattern overrides the chosen filter item. It is matched case-insensitively
-            // against Name, and an invalid pattern makes Regex.IsMatch throw an ArgumentException.
+            // against Name, and an invalid pattern matches nothing.
             if (!string.IsNullOrEmpty(Model.SelectFilter.NameRegex))
             {
                 if (!Model.SelectFilter.SelectAppend)
@@ -526,7 +541,7 @@ namespace File.Explorer
 
                 foreach (var child in Model.FolderRootItem.Children)
                 {
-                    if (Regex.IsMatch(child.Name, Model.SelectFilter.NameRegex!, RegexOptions.IgnoreCase))
+                    if (IsNameMatch(child.Name, Model.SelectFilter.NameRegex!))
                     {
                         child.IsSelectedByCheckbox = true;
                     }
@@ -629,7 +644,7 @@ namespace File.Explorer
 
                 foreach (var child in Model.FolderRootItem.Children)
                 {
-                    if (Regex.IsMatch(child.Name, Model.SelectFilter.NameRegex!, RegexOptions.IgnoreCase))
+                    if (IsNameMatch(child.Name, Model.SelectFilter.NameRegex!))
                     {
                         SelectedItems.Add(child);
                     }

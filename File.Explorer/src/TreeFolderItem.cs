@@ -96,6 +96,8 @@ public class TreeFolderItem : FolderItem
         set
         {
             if (value == _fileFolderFilter) return;
+            // The handler on the previous filter goes, so the filter no longer holds this node.
+            if (_fileFolderFilter != null) _fileFolderFilter.PropertyChanged -= OnFilterPropertyChanged;
             this.RaiseAndSetIfChanged(ref _fileFolderFilter, value);
             // The shared placeholder is skipped so it never subscribes to a filter or reloads.
             if (Name != Resource.FolderLoading && _fileFolderFilter != null)
@@ -105,13 +107,15 @@ public class TreeFolderItem : FolderItem
 
                 // A handler is added for each filter assigned here; any property change on that
                 // filter reloads this node once it is loaded and has a path.
-                _fileFolderFilter.PropertyChanged += (sender, args) =>
-                {
-                    if (IsChildrenLoaded && !string.IsNullOrEmpty(FullPath))
-                        ReLoadChildren();
-                };
+                _fileFolderFilter.PropertyChanged += OnFilterPropertyChanged;
             }
         }
+    }
+
+    private void OnFilterPropertyChanged(object? sender, System.ComponentModel.PropertyChangedEventArgs args)
+    {
+        if (IsChildrenLoaded && !string.IsNullOrEmpty(FullPath))
+            ReLoadChildren();
     }
 
     public bool EnableFileWatcher
@@ -176,6 +180,9 @@ public class TreeFolderItem : FolderItem
 
     protected void ClearChildren()
     {
+        // Children let go here drop their filter, and so their handlers on the shared filter.
+        foreach (var child in Children)
+            child.FileFolderFilter = null!;
         Children.Clear();
         Children.Add(LoadingItem);
         _actualChildren.Clear();
@@ -278,8 +285,15 @@ public class TreeFolderItem : FolderItem
                     if (child != null) _actualChildren.Add(child);
                 }
 
-                // IsChildrenLoaded becomes true here only when at least one subfolder was found.
-                if (_actualChildren.Count > 0)
+                // With no subfolder found, the placeholder goes and the node counts as loaded, as
+                // LoadAttributes does for a folder without subfolders.
+                if (_actualChildren.Count == 0)
+                    Dispatcher.UIThread.Invoke(() =>
+                    {
+                        Children.Clear();
+                        IsChildrenLoaded = true;
+                    });
+                else
                 {
                     var lst = SortActualChildren();
                     if (lst != null)

@@ -127,6 +127,13 @@ public class BatchRenameViewModel : ReactiveObject
           {
             System.IO.File.Move(oldPath, newPath);
           }
+          else
+          {
+            continue;
+          }
+          // The view stays open, so the item takes its new path and name for the next apply.
+          item.FullPath = newPath;
+          item.OldFileName = item.NewFileName;
         }
         catch (Exception ex)
         {

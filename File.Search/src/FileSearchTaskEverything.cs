@@ -142,13 +142,18 @@ namespace File.Search
                 var extensions = this.FileSearchModel.FileExtensions
                     .Split(new[] { ';', '；' }, StringSplitOptions.RemoveEmptyEntries)
                     .Select(ext => ext.Trim())
-                    .Where(ext => !string.IsNullOrEmpty(ext));
+                    .Where(ext => !string.IsNullOrEmpty(ext) && !ext.StartsWith('!') && !ext.StartsWith('！'));
 
                 if (extensions.Any())
                 {
                     var extQuery = string.Join(" | ", extensions.Select(ext => $"ext:{ext.TrimStart('.')}"));
                     query = $"{query} ({extQuery})";
                 }
+
+                // An excluded extension is a NOT term of its own, so "txt;!log" gives
+                // "(ext:txt) !ext:log"; UpdateModel has already listed the exclusions.
+                foreach (var ext in this.ExtensionExclude)
+                    query += $" !ext:{ext}";
             }
 
             if (this.FileSearchModel.MinFileSize.HasValue)

@@ -140,10 +140,12 @@ namespace Writer.UI
                 return false;
             }
 
-            if (!item.IsChildrenLoaded)
+            if (!item.IsChildrenLoaded && targetFilePath.StartsWith(item.fullFileName, StringComparison.OrdinalIgnoreCase))
             {
-                // Children must exist before the descent below can walk them.
-                item.LoadChildren(1); // 子ノードをロード
+                // Children must exist before the descent below can walk them. Only folders on the
+                // way to the file are loaded, two levels deep as expanding does, so a folder
+                // expanded later still shows its subfolders' entries.
+                item.LoadChildren(2); // 子ノードをロード
             }
             // Only folders whose path prefixes the target are expanded and searched. The first
             // matching file wins.

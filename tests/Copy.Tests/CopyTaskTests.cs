@@ -143,6 +143,25 @@ public class CopyTaskTests
     }
 
     [AvaloniaFact]
+    public void AConflictRowShowsWhichFileEachTimeChoiceTouches()
+    {
+        var root = NewFolder();
+        var source = Write(Path.Combine(root, "a.txt"), "new", new DateTime(2024, 1, 1));
+        var target = Write(Path.Combine(root, "out", "a.txt"), "old", new DateTime(2020, 1, 1));
+        var row = new ConflictFileEntry(new FileCopyEntry { Source = source, Target = target });
+
+        row.ConflictOperationType = ConflictOperationType.OverwriteOlderTarget;
+        Assert.True(row.IsSourceChecked);
+        Assert.False(row.IsTargetChecked);
+        row.ConflictOperationType = ConflictOperationType.RenameOlder;
+        Assert.Equal("", row.NewSourceName);
+        Assert.NotEqual("", row.NewTargetName);
+        row.ConflictOperationType = ConflictOperationType.RenameNewer;
+        Assert.NotEqual("", row.NewSourceName);
+        Assert.Equal("", row.NewTargetName);
+    }
+
+    [AvaloniaFact]
     public void PerFileChoicesRunTheWaitingEntriesAgain()
     {
         var root = NewFolder();
@@ -241,6 +260,21 @@ public class CopyTaskTests
         task.ExecuteStop();
         WaitFor(() => task.CopyTask.IsEverythingDone);
         Assert.Equal("alpha", System.IO.File.ReadAllText(Path.Combine(target, "a.txt")));
+    }
+
+    [AvaloniaFact]
+    public void AStoppedMoveLeavesTheSourceFolderWithItsFiles()
+    {
+        var root = NewFolder();
+        var source = Path.Combine(root, "src");
+        var file = Write(Path.Combine(source, "a.txt"), "alpha");
+        var task = CopyTaskListManager.Instance.AddNewCopyTask(new FileCopyOption { Source = [source], Target = Path.Combine(root, "out"), Operation = Operation.Move });
+        task.ExecutePause();
+        WaitFor(() => task.CopyTask.FileTotalCount == 1);
+
+        task.ExecuteStop();
+        WaitFor(() => task.IsStoped);
+        Assert.Equal("alpha", System.IO.File.ReadAllText(file));
     }
 
     [AvaloniaFact]

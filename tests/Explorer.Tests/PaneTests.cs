@@ -93,6 +93,9 @@ public class PaneTests
         model.SelectFilter.NameRegex = "^[ab]";
         Assert.Equal(2, model.SelectedItemCount);
         Assert.Equal(2, explorer.Model.FileItemsViewerModel.StatusBarModel.SelectedItemCount);
+        // A malformed pattern selects nothing.
+        model.SelectFilter.NameRegex = "[";
+        Assert.Equal(0, model.SelectedItemCount);
         window.Close();
     }
 
@@ -106,5 +109,29 @@ public class PaneTests
         Assert.True(WaitFor(() => rootItem.IsChildrenLoaded && rootItem.Children.Count == 2));
         rootItem.FileFolderFilter.ShowFiles = false;
         Assert.True(WaitFor(() => rootItem.IsChildrenLoaded && rootItem.Children.Select(c => c.Name).SequenceEqual(["bb"])));
+    }
+
+    [AvaloniaFact]
+    public void TreeFolderReloadLetsOldNodesGoAndEndsWithoutSubfolders()
+    {
+        var root = MakeFolder("a/b/");
+        var filter = new FileFolderFilter();
+        var item = new TreeFolderItem(new DirectoryInfo(root), null) { FileFolderFilter = filter, IsExpanded = true };
+        Assert.True(WaitFor(() => item.IsChildrenLoaded && item.Children.Count == 1));
+        var a = item.Children[0];
+        a.IsExpanded = true;
+        Assert.True(WaitFor(() => a.IsChildrenLoaded && a.Children.Count == 1));
+        var b = a.Children[0];
+
+        // A node let go by a reload no longer reloads when the shared filter changes.
+        item.ReLoadChildren();
+        Assert.True(WaitFor(() => item.IsChildrenLoaded && item.Children.Count == 1 && item.Children[0] != a));
+        filter.ShowHiddenFiles = !filter.ShowHiddenFiles;
+        Assert.False(WaitFor(() => a.Children.SingleOrDefault() != b, 1000));
+
+        // A reload that finds no subfolder drops the loading placeholder.
+        Directory.Delete(Path.Combine(root, "a"), true);
+        item.ReLoadChildren();
+        Assert.True(WaitFor(() => item.IsChildrenLoaded && item.Children.Count == 0));
     }
 }

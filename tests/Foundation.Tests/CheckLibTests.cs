@@ -22,6 +22,16 @@ public class CheckLibTests
     }
 
     [Fact]
+    public void EachFailedCallKeepsItsOwnMessage()
+    {
+        var first = CheckApiCall.Call<string>(_ => throw new Exception("first"));
+        var second = CheckApiCall.Call<string>(_ => throw new Exception("second"));
+        Assert.Equal("first", first.Error.Message);
+        Assert.Equal("second", second.Error.Message);
+        Assert.Equal(CheckErrorMessage.Exception.ErrorCode, first.Error.ErrorCode);
+    }
+
+    [Fact]
     public void ClientConfigManagerSavesAndLoadsSettings()
     {
         var manager = new ClientConfigManager { UserSettingName = "Test" + Guid.NewGuid().ToString("N") };

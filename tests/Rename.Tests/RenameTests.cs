@@ -82,6 +82,13 @@ public class RenameTests
         Assert.Equal(["A.txt", "B.txt", "SUB", "a.txt"],
             Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).Order(StringComparer.Ordinal));
         Assert.Equal("a.txt", System.IO.File.ReadAllText(Path.Combine(dir, "a.txt")));
+
+        // The view stays open, and the next apply starts from the names just given.
+        model.ApplyToExtension = true;
+        window.KeyPressQwerty(PhysicalKey.Enter, RawInputModifiers.Control);
+        Dispatcher.UIThread.RunJobs();
+        Assert.Equal(["A.TXT", "A.txt", "B.TXT", "SUB"],
+            Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).Order(StringComparer.Ordinal));
         window.Close();
     }
 

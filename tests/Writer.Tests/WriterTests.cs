@@ -100,6 +100,21 @@ public class WriterTests
         Assert.Equal("Selected 0", bar.Model.SelectionInfo);
     }
 
+    [AvaloniaFact]
+    public void FolderPanelRevealsAFileAndLeavesOtherFoldersToLoadWhenExpanded()
+    {
+        var file = TempFile("f.txt", "x");
+        var root = Path.GetDirectoryName(file)!;
+        Directory.CreateDirectory(Path.Combine(root, "a", "t", "u"));
+        var model = new FileExplorerModel(new Window()) { CurrentPath = root };
+
+        model.SynsActiveFile(file);
+        Assert.Equal(file, model.SelectedItem.fullFileName);
+        var sibling = model.RootItems.Single().Children.Single(c => c.Name == "a");
+        sibling.IsExpanded = true;
+        Assert.Equal("u", sibling.Children.Single().Children.Single().Name);
+    }
+
     [Fact]
     public async Task CheckerClientRefusesBeforeSignInAndFindsTheDoubledWordAfter()
     {
