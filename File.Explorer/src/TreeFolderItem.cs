@@ -285,41 +285,32 @@ public class TreeFolderItem : FolderItem
                     if (child != null) _actualChildren.Add(child);
                 }
 
-                // With no subfolder found, the placeholder goes and the node counts as loaded, as
-                // LoadAttributes does for a folder without subfolders.
-                if (_actualChildren.Count == 0)
+                // An empty result also replaces the placeholder and marks the node loaded, so a
+                // reload that finds no subfolder does not show loading for ever.
+                var lst = SortActualChildren();
+                if (lst != null)
+                {
+                    // Invoke blocks this worker until the UI thread has swapped the sorted
+                    // items into Children.
                     Dispatcher.UIThread.Invoke(() =>
                     {
-                        Children.Clear();
-                        IsChildrenLoaded = true;
-                    });
-                else
-                {
-                    var lst = SortActualChildren();
-                    if (lst != null)
-                    {
-                        // Invoke blocks this worker until the UI thread has swapped the sorted
-                        // items into Children.
-                        Dispatcher.UIThread.Invoke(() =>
+                        try
                         {
-                            try
-                            {
-                                Children.Clear();
-                                foreach (var i in lst)
-                                    if (i != null && !string.IsNullOrEmpty(i.FullPath))
-                                    {
-                                        Children.Add(i);
-                                        i.FileFolderFilter = FileFolderFilter;
-                                    }
+                            Children.Clear();
+                            foreach (var i in lst)
+                                if (i != null && !string.IsNullOrEmpty(i.FullPath))
+                                {
+                                    Children.Add(i);
+                                    i.FileFolderFilter = FileFolderFilter;
+                                }
 
-                                IsChildrenLoaded = true;
-                            }
-                            catch (Exception e)
-                            {
-                                Logger.Error(e);
-                            }
-                        });
-                    }
+                            IsChildrenLoaded = true;
+                        }
+                        catch (Exception e)
+                        {
+                            Logger.Error(e);
+                        }
+                    });
                 }
                 if (_fileWatcher != null)
                     _fileWatcher.EnableRaisingEvents = IsExpanded;

@@ -139,10 +139,8 @@ namespace File.Search
 
             if (!string.IsNullOrEmpty(this.FileSearchModel.FileExtensions))
             {
-                var extensions = this.FileSearchModel.FileExtensions
-                    .Split(new[] { ';', '；' }, StringSplitOptions.RemoveEmptyEntries)
-                    .Select(ext => ext.Trim())
-                    .Where(ext => !string.IsNullOrEmpty(ext) && !ext.StartsWith('!') && !ext.StartsWith('！'));
+                // UpdateModel has split the entries into included and excluded extensions.
+                var extensions = this.ExtensionInclude;
 
                 if (extensions.Any())
                 {
@@ -151,7 +149,7 @@ namespace File.Search
                 }
 
                 // An excluded extension is a NOT term of its own, so "txt;!log" gives
-                // "(ext:txt) !ext:log"; UpdateModel has already listed the exclusions.
+                // "(ext:txt) !ext:log".
                 foreach (var ext in this.ExtensionExclude)
                     query += $" !ext:{ext}";
             }
